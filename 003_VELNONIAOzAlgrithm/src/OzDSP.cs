@@ -118,9 +118,9 @@ namespace VELNONIA.OzAlgrithm
 
 
             }
-            // Both operands are truncated before the integer division. Offset 100 with resolution
-            // 7.5 gives 100 / 7 = 14 bins, not 13.33.
-            int rangeOffset = (int)param.Offset / (int)resolution;
+            // The offset in bins is Offset / resolution, truncated: Offset 100 with resolution 7.5
+            // gives 13 bins.
+            int rangeOffset = (int)(param.Offset / resolution);
             // A positive offset shifts data toward larger range and zero-fills the first bins. If
             // |rangeOffset| is not below the length, the result is null.
             ch266ExtTotal=TranslationArray(ch266ExtTotal, rangeOffset);
@@ -133,7 +133,7 @@ namespace VELNONIA.OzAlgrithm
             C2(ch289, ch289ExtTotal, param.Channel289.SNRhd, ch289snr,out processResult.RMax289, param.Channel289.RoNMin,param.Channel289.RoNMax,resolution);
             C2(ch316, ch316ExtTotal, param.Channel316.SNRhd, ch316snr,out processResult.RMax316, param.Channel316.RoNMin,param.Channel316.RoNMax,resolution);
             // C3 writes into the caller-allocated processResult PR2 arrays, which must hold at
-            // least count elements. Their last element is not written by C3.
+            // least count elements.
             C3(ch266ExtTotal, energy266, freqNo,processResult.CH266PR2,avgResolutions);
             C3(ch289ExtTotal, energy289, freqNo,processResult.CH289PR2,avgResolutions);
             C3(ch316ExtTotal, energy316, freqNo,processResult.CH316PR2,avgResolutions);
@@ -160,16 +160,6 @@ namespace VELNONIA.OzAlgrithm
                 processResult.CH266BsMAtom = ch266BsM.Select(b => b * 1000).ToArray();
                 processResult.CH289BsMAtom = ch289BsM.Select(b => b * 1000).ToArray();
                 processResult.CH316BsMAtom = ch316BsM.Select(b => b * 1000).ToArray();
-            }
-            for (int i = 0; i < count; i++)
-            {
-                // This scaling runs after C62 and before ComputeOz, so the ozone step sees aerosol
-                // extinction scaled by 1000. The molecular arrays passed to ComputeOz are not
-                // scaled.
-                processResult.CH266EXTAero[i] = 1000.0f * processResult.CH266EXTAero[i];
-                processResult.CH289EXTAero[i] = 1000.0f * processResult.CH289EXTAero[i];
-                processResult.CH316EXTAero[i] = 1000.0f * processResult.CH316EXTAero[i];
-
             }
             // Without range averaging, Oz stays on the native grid of count bins.
             if (!useRangeAvg)
@@ -239,6 +229,15 @@ namespace VELNONIA.OzAlgrithm
                 processResult.Resolutions = avgResolutions_filter.Select(r => r.Height).ToArray();
                 #endregion
             }
+            for (int i = 0; i < count; i++)
+            {
+                // The aerosol extinction is handed out per km; it is scaled only after the ozone
+                // step, which works per metre.
+                processResult.CH266EXTAero[i] = 1000.0f * processResult.CH266EXTAero[i];
+                processResult.CH289EXTAero[i] = 1000.0f * processResult.CH289EXTAero[i];
+                processResult.CH316EXTAero[i] = 1000.0f * processResult.CH316EXTAero[i];
+
+            }
             if (ozUnit == OzDataUnit.DU)
             {
                 for (int i = 0; i < processResult.Oz.Length; i++)
@@ -289,14 +288,14 @@ namespace VELNONIA.OzAlgrithm
             float snrEverage = 0;
             float average = 0;
             float s = 0;
-            // The mean and spread are summed over bins noRoMin up to noRoMax - 1.
+            // The mean and spread are summed over bins noRoMin to noRoMax inclusive, as in C1.
             int noRoMax = (int)(rMax / r) - 1;  // the num  to compute average
             int noRoMin = (int)(rMin / r) - 1;
             float no = noRoMax - noRoMin + 1;
-            for (int i = noRoMin; i < noRoMax; i++)  // compute average
+            for (int i = noRoMin; i <= noRoMax; i++)  // compute average
                 average += raw[i];
             average = average / no;
-            for (int i = noRoMin; i < noRoMax; i++) // compute S
+            for (int i = noRoMin; i <= noRoMax; i++) // compute S
                 s += (raw[i] - average) * (raw[i] - average);
             // SNR is each bin's deviation from the window mean divided by this spread. If the
             // window is flat, the spread is zero and the SNR becomes infinite or NaN.
@@ -349,8 +348,7 @@ namespace VELNONIA.OzAlgrithm
         public static void C3(float[] rawNoNoise, float e, int noFreq, float[] pr, ResolutionEx[] resolutions)
         {
             int noRaw = rawNoNoise.Length;
-            // The last bin is never written and keeps its prior value.
-            for (int i = 0; i < noRaw - 1; i++)
+            for (int i = 0; i < noRaw; i++)
             {
                 float l = resolutions[i].Height;
                 // Signal times height squared, per unit energy and per shot, scaled down by 1e6.
@@ -632,12 +630,12 @@ namespace VELNONIA.OzAlgrithm
                 , bsM316, avgResolutions, dO289_316, rMax266, rangeMax, Oz289_316, correctOz289);
             for (int i = 0; i < len; i++)
             {
-                // A NaN in one pair falls back to the other. Bins outside a pair's span hold 0,
-                // not NaN, so they enter the average as zero.
+                // A NaN in one pair falls back to the other. Each pair holds 0 outside its span, so
+                // a bin keeps the 266/316 value inside that span and the 289/316 value elsewhere.
                 if (float.IsNaN(Oz266_316[i]) || float.IsNaN(Oz289_316[i]))
                     Oz[i] = float.IsNaN(Oz266_316[i]) ? Oz289_316[i] : Oz266_316[i];
                 else
-                    Oz[i] = (Oz266_316[i] + Oz289_316[i]) / 2;
+                    Oz[i] = Oz266_316[i] != 0 ? Oz266_316[i] : Oz289_316[i];
             }
         }
         private static double dO266_316 = 944 * Math.Pow(10.0, -20);
@@ -680,8 +678,7 @@ namespace VELNONIA.OzAlgrithm
             interpolatedAfterPulse266 = new float[count];
             interpolatedAfterPulse289 = new float[count];
             interpolatedAfterPulse316 = new float[count];            
-            // Indices 0 and count - 1 are never set and stay 0.
-            for (int i = 1; i < count - 1; i++)
+            for (int i = 0; i < count; i++)
             {
                 interpolatedOverlap266[i] = 1.0f;
                 interpolatedOverlap289[i] = 1.0f;
@@ -696,8 +693,9 @@ namespace VELNONIA.OzAlgrithm
                 // directly get correct value
                 if (att % 15 == 0)
                 {
-                    // On an exact 15 m grid point, the calibration value at att / 15 is used.
-                    int pos = (int)(att / 15.0f);
+                    // On an exact 15 m grid point, the calibration value at index att / 15 - 1 is
+                    // used (index k holds the value at (k + 1) * 15 m).
+                    int pos = (int)(att / 15.0f) - 1;
                     interpolatedOverlap266[i] = overlap266[pos];
                     interpolatedOverlap289[i] = overlap289[pos];
                     interpolatedOverlap316[i] = overlap316[pos];

@@ -1,4 +1,3 @@
-using LWTools;
 
 
 namespace VELNONIA.OzAlgrithm
