@@ -8,7 +8,7 @@ namespace VELNONIA.DataVisualBuilder
     /// <summary>
     /// List entry for one data type that can be picked. Exclusive entries get their own template.
     /// </summary>
-    class VisualDataTypeItem
+    class VisualDataTypeItem : INotifyPropertyChanged
     {
         public int DataType
         { get; set; }
@@ -57,9 +57,7 @@ namespace VELNONIA.DataVisualBuilder
                 if (_isSelected != value)
                 {
                     _isSelected = value;
-                    // The name raised is "Selected", not "IsSelected". Bindings to IsSelected do
-                    // not refresh from this notification.
-                    NotifyPropertyChanged("Selected");
+                    NotifyPropertyChanged("IsSelected");
                     if (IsSelectedChanged != null)
                     {
                         IsSelectedChanged(this, new EventArgs());

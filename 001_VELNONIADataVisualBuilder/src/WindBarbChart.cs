@@ -148,8 +148,7 @@ namespace VELNONIA.DataVisualBuilder {
                     var last = DataSource.Collection[DataSource.Collection.Count - 1];
                     rect = DataRect.Create(pp.AcquiredAt.ToPlotValue(), 0, last.AcquiredAt.ToPlotValue(), pp.ProfileData[pp.ProfileData.Length - 1].Range);
                 }
-                // Content bounds are set to the unit square, not to the computed rectangle.
-                Viewport2D.SetContentBounds(this, DataRect.Create(0, 0, 1, 1));
+                Viewport2D.SetContentBounds(this, rect);
             }
         }
 

@@ -80,6 +80,30 @@ namespace VELNONIA.DataVisualBuilder
         }
 
         /// <summary>
+        /// A WindProfileData carries its own time and ranges, so the other arguments are not used.
+        /// Binary data holds no wind profile and is not supported.
+        /// </summary>
+        public override void AddData(int dataType, object data, double pitch, double heading, double resolution, DateTime accquiredAt, GraphProjection prj)
+        {
+            AddData(data);
+        }
+
+        public override void AddData(int dataType, object data, double pitch, double heading, object resolutions, DateTime accquiredAt, GraphProjection prj)
+        {
+            AddData(data);
+        }
+
+        public override void AddData(int dataType, Binary data, double pitch, double heading, double resolution, DateTime accquiredAt, GraphProjection prj)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void AddData(int dataType, Binary data, double pitch, double heading, object resolutions, DateTime accquiredAt, GraphProjection prj)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// A fresh data source is made on every call, so earlier points are discarded. Cursor
         /// handlers are attached only the first time the chart joins the plot, which keeps repeated
         /// calls from subscribing twice.
