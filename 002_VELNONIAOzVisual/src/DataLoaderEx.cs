@@ -1,4 +1,3 @@
-using VELNONIA.MatrixAuth.Data;
 using VELNONIA.OzData;
 using System;
 using System.Collections.Generic;
@@ -97,9 +96,7 @@ namespace VELNONIA.OzVisual
                 if (_averageType != value)
                 {
                     _averageType = value;
-                    // The property-changed name is "AverageType", not the property name, so WPF
-                    // bindings to TimeAverageType are not refreshed by this notification.
-                    this.NotifyPropertyChanged("AverageType");
+                    this.NotifyPropertyChanged("TimeAverageType");
                     if (null != TimeAverageTypeChanged)
                         TimeAverageTypeChanged(this, new EventArgs());
                 }
@@ -169,6 +166,11 @@ namespace VELNONIA.OzVisual
         }
 
         public string DevName { get; set; }
+
+        /// <summary>
+        /// Diagnostic mode: the export then offers every product, not only the final ones.
+        /// </summary>
+        public bool Dignostic { get; set; }
         /// <summary>
         /// Returns the live list rather than a copy; ProcessData reads its first and last items as
         /// the span for time averaging, so items are expected in acquisition order.
@@ -431,6 +433,41 @@ namespace VELNONIA.OzVisual
                     if (null != progressCallback)
                         progressCallback((int)(((float)i) / (float)total * 100f));
                 }
+            }
+        }
+
+        /// <summary>
+        /// The data type that each channel bit of OzAlgrithms names: bit 1 + 3k + c is channel c of
+        /// AlgrithmDataTypes[k], bit 0 is ozone. NR (atmospheric extinction) is OZEXTM and
+        /// Backscatter (atmospheric backscatter) is OZBSM, as their display names say.
+        /// </summary>
+        static readonly OzDataType[] AlgrithmDataTypes = { OzDataType.CorrectedSignal, OzDataType.BackgroundSignal,
+            OzDataType.SquaredSignal, OzDataType.Extinction, OzDataType.OZEXTM, OzDataType.OZBSM, OzDataType.SignaToNoise };
+
+        /// <summary>
+        /// The OzAlgrithms bit of one channel's product; ozone has one bit for all channels.
+        /// </summary>
+        internal static OzAlgrithms GetAlgrithm(OzChannelType channel, OzDataType dataType)
+        {
+            if (dataType == OzDataType.CO3)
+                return OzAlgrithms.CO3;
+            int k = Array.IndexOf(AlgrithmDataTypes, dataType);
+            return k < 0 ? OzAlgrithms.NoAlgrithm : (OzAlgrithms)(0x2 << (3 * k + (int)channel));
+        }
+
+        /// <summary>
+        /// Writes the CSV files of every product selected in algrithms, one set per bit.
+        /// </summary>
+        public void ExportCalculateData(DateTimeRange range, string savedPath, OzAlgrithms algrithms, ExportProgressCallback progressCallback)
+        {
+            for (int bit = 0; bit < 22; bit++)
+            {
+                if (((int)algrithms & (1 << bit)) == 0)
+                    continue;
+                if (bit == 0)
+                    ExportCalculateData(range, null, savedPath, OzChannelType.CH266, OzDataType.CO3, progressCallback);
+                else
+                    ExportCalculateData(range, null, savedPath, (OzChannelType)((bit - 1) % 3), AlgrithmDataTypes[(bit - 1) / 3], progressCallback);
             }
         }
 
@@ -721,5 +758,13 @@ namespace VELNONIA.OzVisual
         public float Longitude { get; set; }
         public float Latitude { get; set; }
         public float Altitude { get; set; }
+        /// <summary>
+        /// The OzAlgrithms bit of Channel and DataType.
+        /// </summary>
+        public OzAlgrithms Algrithm { get { return DataLoaderEx.GetAlgrithm(Channel, DataType); } }
+        /// <summary>
+        /// The bin width: the step between the heights in Resolutions.
+        /// </summary>
+        public float Res { get { return Resolutions.Length > 1 ? Resolutions[1] - Resolutions[0] : Resolutions[0]; } }
     }
 }

@@ -77,9 +77,7 @@ namespace VELNONIA.OzVisual
                 if (_averageType != value)
                 {
                     _averageType = value;
-                    // Notifies under the name "AverageType", not TimeAverageType, so bindings
-                    // keyed on the property name do not refresh.
-                    this.NotifyPropertyChanged("AverageType");
+                    this.NotifyPropertyChanged("TimeAverageType");
                     if (null != TimeAverageTypeChanged)
                         TimeAverageTypeChanged(this, new EventArgs());
                 }

@@ -6,13 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using VELNONIA.DataVisualBuilder;
 using VELNONIA.OzData;
-using LidarWare.Controls.Graph;
 using LidarWare.Tools;
 using LidarWare.Controls.WPF;
-using Microsoft.Research.DynamicDataDisplay.Filters.ViewportFilters;
 using Microsoft.Research.DynamicDataDisplay.Charts.Axes;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
-using Microsoft.Research.DynamicDataDisplay.Filters;
 using VELNONIA.OzDCUData;
 
 namespace VELNONIA.OzVisual

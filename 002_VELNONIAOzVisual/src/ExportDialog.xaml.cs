@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using LidarWare.Tools;
-using VELNONIA.MatrixAuth.Data;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using VELNONIA.OzData;
-using VELNONIA.OzDCU.Data;
-using VELNONIA.OzDataLoader;
 
 namespace VELNONIA.OzVisual
 {
@@ -88,7 +85,7 @@ namespace VELNONIA.OzVisual
 
         public System.Collections.Generic.IEnumerable<VELNONIA.OzData.OzRawData> Datas { get; set; }
 
-        public VELNONIA.OzDataLoader.DataLoader DataLoader { get; set; }
+        public DataLoaderEx DataLoader { get; set; }
 
 
         public LidarWare.Tools.Sailing Sailing { get; set; }

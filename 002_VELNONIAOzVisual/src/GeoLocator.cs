@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using LidarWare.Tools;
 using System.Windows;
 using System.Windows.Threading;
-using LidarWare.Logging;
 using ESRI.ArcGIS.Client.Projection;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client;

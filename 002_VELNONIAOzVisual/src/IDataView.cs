@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Data.Linq;
 
 using VELNONIA.OzData;
-using VELNONIA.OzDataLoader;
 using LidarWare.Tools;
 using VELNONIA.OzDCUData;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
@@ -361,8 +360,8 @@ namespace VELNONIA.OzVisual
         public static readonly DependencyProperty UseDefaultAlgrithmParamsProperty =
             DependencyProperty.Register("UseDefaultAlgrithmParams", typeof(bool), typeof(IDataView), new PropertyMetadata(true));
 
-        private VELNONIA.OzDataLoader.DataLoader _dataLoader;
-        public DataLoader DataLoader
+        private DataLoaderEx _dataLoader;
+        public DataLoaderEx DataLoader
         {
             get { return _dataLoader; }
             set
@@ -387,7 +386,7 @@ namespace VELNONIA.OzVisual
         /// this view. Either argument may be null. Overrides should call the base method to keep
         /// this wiring.
         /// </summary>
-        protected virtual void OnDataLoaderChanged(DataLoader oldLoader, DataLoader newLoader)
+        protected virtual void OnDataLoaderChanged(DataLoaderEx oldLoader, DataLoaderEx newLoader)
         {
             if (oldLoader != null)
             {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using LidarWare.Tools;
 using System.Windows;
 using System.Windows.Threading;
-using LidarWare.Logging;
 using VELNONIA.OzData;
 namespace VELNONIA.OzVisual
 {

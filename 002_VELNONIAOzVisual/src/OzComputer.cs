@@ -3,7 +3,6 @@ using System.Windows;
 
 using VELNONIA.OzData;
 using VELNONIA.OzAlgrithm;
-using VELNONIA.OzDataLoader;
 
 namespace VELNONIA.OzVisual
 {

@@ -1,7 +1,6 @@
 using VELNONIA.DataVisualBuilder;
 using VELNONIA.OzAlgrithm;
 using VELNONIA.OzData;
-using VELNONIA.OzDataLoader;
 using LidarWare.Tools;
 using System;
 using System.Collections.Generic;

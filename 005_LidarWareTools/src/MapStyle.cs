@@ -1,0 +1,9 @@
+namespace LidarWare.Tools
+{
+    public enum MapStyle
+    {
+        Road,
+        AerialWithLabels,
+        HybridWithLabels,
+    }
+}

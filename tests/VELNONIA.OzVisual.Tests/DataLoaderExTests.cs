@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using LidarWare.Tools;
+using VELNONIA.OzData;
+using Xunit;
+
+namespace VELNONIA.OzVisual.Tests
+{
+    public class DataLoaderExTests
+    {
+        static readonly DateTime T0 = new DateTime(2024, 1, 2, 3, 4, 5);
+
+        /// <summary>A loader holding three records 30 s apart.</summary>
+        static DataLoaderEx Loader()
+        {
+            DataLoaderEx loader = new DataLoaderEx() { ComputeParam = new OzComputeParam() };
+            for (int i = 0; i < 3; i++)
+                loader.AddRawData(Records.Make(T0.AddSeconds(30 * i)));
+            return loader;
+        }
+
+        static DateTimeRange All()
+        {
+            return new DateTimeRange() { StartTime = T0, EndTime = T0.AddSeconds(60) };
+        }
+
+        /// <summary>Runs one background load and returns the events in the order raised.</summary>
+        static List<object> Load(DataLoaderEx loader, OzDataType type)
+        {
+            List<object> events = new List<object>();
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            loader.LoadingCaculatedDataBegin += (s, e) => events.Add("begin");
+            loader.CaculatedDataLoaded += (s, e) => events.Add(e);
+            loader.LoadingCaculatedDataEnd += (s, e) => { events.Add("end"); done.Set(); };
+            loader.LoadCaculatedDataAsync(OzChannelType.CH289, type, All());
+            Assert.True(done.Wait(TimeSpan.FromSeconds(60)));
+            return events;
+        }
+
+        static float[] Pr2(OzRawData raw)
+        {
+            ResolutionEx[] res = null;
+            return new OzComputer() { ComputeParam = new OzComputeParam() }.ComputePR2(raw, OzChannelType.CH289, false, null, 0, ref res);
+        }
+
+        // J7: one event per record, with its heights and values.
+        [Fact]
+        public void LoadRaisesOneEventPerRecord()
+        {
+            DataLoaderEx loader = Loader();
+            List<object> events = Load(loader, OzDataType.PR2);
+
+            Assert.Equal("begin", events.First());
+            Assert.Equal("end", events.Last());
+            NotifyCaculatedDataEventArgs[] data = events.OfType<NotifyCaculatedDataEventArgs>().ToArray();
+            Assert.Equal(loader.RawDatas.Select(r => r.AcquiredAt), data.Select(e => e.AccquiredAt));
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(Records.NativeBins().Select(b => b.Height), data[i].Resolutions);
+                Assert.Equal(Pr2(loader.RawDatas[i]), data[i].Data.ToFloatArray());
+                Assert.Equal(OzAlgrithms.Square289, data[i].Algrithm);
+                Assert.Equal(Records.Res, data[i].Res);
+            }
+        }
+
+        // J7: with a 20 s average, one event per bin that holds records, stamped with the bin end;
+        // bins stop before the last record.
+        [Fact]
+        public void TimeAverageRaisesOneEventPerBin()
+        {
+            DataLoaderEx loader = Loader();
+            loader.TimeAverageType = AverageType._20s;
+            NotifyCaculatedDataEventArgs[] data = Load(loader, OzDataType.PR2).OfType<NotifyCaculatedDataEventArgs>().ToArray();
+
+            Assert.Equal(new[] { T0.AddSeconds(20), T0.AddSeconds(40) }, data.Select(e => e.AccquiredAt));
+            Assert.Equal(Pr2(loader.RawDatas[0]), data[0].Data.ToFloatArray());
+            Assert.Equal(Pr2(loader.RawDatas[1]), data[1].Data.ToFloatArray());
+        }
+
+        [Fact]
+        public void NoneGivesBeginAndEndOnly()
+        {
+            Assert.Equal(new object[] { "begin", "end" }, Load(Loader(), OzDataType.None));
+        }
+
+        // J8: one CSV per record, named by time, channel and type, laid out as header, metadata,
+        // column names, then height and value per bin.
+        [Fact]
+        public void ExportWritesOneCsvPerRecord()
+        {
+            DataLoaderEx loader = Loader();
+            string dir = NewDir();
+            loader.ExportCalculateData(All(), null, dir, OzChannelType.CH289, OzDataType.PR2, null);
+
+            Assert.Equal(3, Directory.GetFiles(dir).Length);
+            OzRawData raw = loader.RawDatas[1];
+            string[] lines = File.ReadAllLines(Path.Combine(dir, string.Format("{0:yyyyMMddHHmmss}_{1}{2}.csv", raw.AcquiredAt, OzChannelType.CH289, OzDataType.PR2)));
+            Assert.Equal(3 + Records.Bins, lines.Length);
+            Assert.Equal("Datetime,Range Resolution,Temperature,Pressure,Altitude", lines[0]);
+            Assert.Equal(string.Format("{0},{1},{2},{3},{4}", raw.AcquiredAt, raw.Resolution, raw.Temperature, raw.Baro, raw.Location.Altitude), lines[1]);
+            Assert.Equal("Height(Meter),Value", lines[2]);
+            Assert.Equal(string.Format("{0:F0},{1:F2}", 150f, Pr2(raw)[19]), lines[3 + 19]);
+        }
+
+        // J8: the OzAlgrithms form writes one set of files per selected bit.
+        [Fact]
+        public void ExportOfAnAlgrithmSetWritesOneSetPerBit()
+        {
+            string dir = NewDir();
+            Loader().ExportCalculateData(All(), dir, OzAlgrithms.CO3 | OzAlgrithms.Square289 | OzAlgrithms.Extinction316, null);
+
+            string[] names = Directory.GetFiles(dir).Select(Path.GetFileName).ToArray();
+            Assert.Equal(9, names.Length);
+            foreach (string set in new[] { "_" + OzChannelType.CH266 + OzDataType.CO3, "_" + OzChannelType.CH289 + OzDataType.PR2, "_" + OzChannelType.CH316 + OzDataType.EXT })
+                Assert.Equal(3, names.Count(n => n.EndsWith(set + ".csv")));
+        }
+
+        static string NewDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}
