@@ -296,9 +296,9 @@ namespace VELNONIA.OzVisual
             float[] indexs = new float[_computeParam.Channel266.Overlap.Length];
             for (int i = 0; i < _computeParam.Channel266.Overlap.Length; i++)
             {
-                // Index values step by 18.5 starting at 18.5; for example entry 0 is 18.5 and
-                // entry 3 is 74.
-                indexs[i] = (i + 1) * 18.5f;
+                // Index values step by 15 starting at 15, the calibration grid; for example entry
+                // 0 is 15 and entry 3 is 60.
+                indexs[i] = (i + 1) * 15f;
             }
 
             // The 266 curve length sets the index count; the 289 and 316 curves are shown as
@@ -427,7 +427,7 @@ namespace VELNONIA.OzVisual
             }
 
             // The imported index column is displayed only; it is not saved, and on the next load
-            // it is rebuilt from the 18.5 step.
+            // it is rebuilt from the 15 step.
             UpdateOverlap(indexs.ToArray(), overlap266.ToArray(), overlap289.ToArray(), overlap316.ToArray());
         }
 

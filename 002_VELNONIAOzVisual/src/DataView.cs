@@ -441,6 +441,79 @@ namespace VELNONIA.OzVisual
         }
 
         /// <summary>
+        /// Looks up the parts, builds one heatmap per data type on the main plotter, gives the
+        /// state line graphs their sources and then shows the selected tab. DataLoader must be set
+        /// before this runs.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            _plotterMain = Template.FindName("PART_plotterMain", this) as Plotter2DEx;
+            _plotterProfile = Template.FindName("PART_plotterProfile", this) as Plotter2DEx;
+            _palette = Template.FindName("PART_palette", this) as PalettePanel;
+            _lineProfile = Template.FindName("PART_lineProfile", this) as LineGraphEx;
+            _msgBox = Template.FindName("PART_msgBox", this) as TextBlock;
+            _tabControl = Template.FindName("PART_tabControl", this) as TitledTabControl;
+            _dtSelector = Template.FindName("PART_dtSelector", this) as DataTypeVisualSelector;
+            _lineTemperature = Template.FindName("PART_lineTemperature", this) as LineGraphEx;
+            _lineDevTemperature = Template.FindName("PART_lineDevTemperature", this) as LineGraphEx;
+            _lineCoolerTemperature = Template.FindName("PART_lineCoolerTemperature", this) as LineGraphEx;
+            _lineCrystalTemperature = Template.FindName("PART_lineCrystalTemperature", this) as LineGraphEx;
+            _lineHumidity = Template.FindName("PART_lineHumidity", this) as LineGraphEx;
+            _lineDevHumidity = Template.FindName("PART_lineDevHumidity", this) as LineGraphEx;
+            _lineEnergy = Template.FindName("PART_lineEnergy", this) as LineGraphEx;
+            _lineGasPressure = Template.FindName("PART_lineGasPressure", this) as LineGraphEx;
+
+            _plotterMain.VerticalAxis.LabelProvider.CustomFormatter = GetTickLableString;
+            _dvb = new VELNONIA.DataVisualBuilder.DataVisualBuilder(_plotterMain, new DataVisual[] {
+                new HeatmapDataVisual((int)OzDataType.ProfileView, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.Noise, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.PR2, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.Ext, "{0:F1}", _palette.Palette, OnVerticalCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.OzConcentration, "{0:F1}", _palette.Palette, OnVerticalCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.Oz, "{0:F1}", _palette.Palette, OnVerticalCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.SNR, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate),
+            });
+
+            // AddNewDevStateData adds to these sources: x is the acquisition time, y one state value.
+            _lineTemperature.DataSource = NewStateSource(s => s.Temperature);
+            _lineDevTemperature.DataSource = NewStateSource(s => s.DeviceTemperature);
+            _lineCoolerTemperature.DataSource = NewStateSource(s => s.CoolerTemperature);
+            _lineCrystalTemperature.DataSource = NewStateSource(s => s.CrystalTemperature);
+            _lineHumidity.DataSource = NewStateSource(s => s.Humidity);
+            _lineDevHumidity.DataSource = NewStateSource(s => s.DeviceHumidity);
+            _lineEnergy.DataSource = NewStateSource(s => s.LaserEnergy);
+            _lineGasPressure.DataSource = NewStateSource(s => s.Baro);
+
+            _dtSelector.NameConvertor = new OzDataTypeNameConverter();
+            _dtSelector.DataTypes = new VisualDataType[] {
+                new VisualDataType((int)OzDataType.ProfileView, true),
+                new VisualDataType((int)OzDataType.Noise, true),
+                new VisualDataType((int)OzDataType.PR2, true),
+                new VisualDataType((int)OzDataType.Ext, true),
+                new VisualDataType((int)OzDataType.OzConcentration, true),
+                new VisualDataType((int)OzDataType.Oz, true),
+                new VisualDataType((int)OzDataType.SNR, true),
+            };
+            // The selector picks its first type now, before the handler is hooked, so that
+            // selection does not replace the data type of the selected tab.
+            _dtSelector.ApplyTemplate();
+            _dtSelector.SelectedDataTypeChanged += _dtSelector_SelectedDataTypeChanged;
+            _tabControl.SelectionChanged += TabControl_SelectionChanged;
+
+            _templated = true;
+            UpdateDataType();
+            Recompute();
+        }
+
+        private static ObservableDataSource<LidarStateData> NewStateSource(Func<LidarStateData, double> value)
+        {
+            var source = new ObservableDataSource<LidarStateData>(new List<LidarStateData>());
+            source.SetXYMapping(s => new Point(s.AcquiredAt.ToPlotValue(), value(s)));
+            return source;
+        }
+
+        /// <summary>
         /// Works out one record's height profile for the chosen channel and data type and adds it
         /// as one time column. When no height data results, nothing is added.
         /// </summary>
@@ -542,8 +615,11 @@ namespace VELNONIA.OzVisual
                                 aqNumber = new float[data.Length],
                                   sa = new float[data.Length];// 吸收截面积                
                         // The plotted array is newly allocated and all zeros, so this type shows a
-                        // zero profile of the channel's length.
+                        // zero profile of the channel's length, at the record's bin heights.
                         heightData = extvalue;
+                        resolutions = new ResolutionEx[data.Length];
+                        for (int j = 0; j < resolutions.Length; j++)
+                            resolutions[j] = new ResolutionEx((j + 1) * rawData.Resolution, rawData.Resolution);
                     }
                     else
                         heightData = null;

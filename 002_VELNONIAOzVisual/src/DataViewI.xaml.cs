@@ -338,6 +338,59 @@ namespace VELNONIA.OzVisual
             DataLoader.CorrectOz = isEnable;
         }
 
+        /// <summary>
+        /// Looks up the parts, builds one heatmap per data type on the main plotter, hooks the
+        /// handlers and then shows the selected tab. DataLoader should be set before this runs.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            _plotterMain = Template.FindName("PART_plotter1", this) as Plotter2DEx;
+            _plotterSec = Template.FindName("PART_plotter2", this) as Plotter2DEx;
+            _plotterProfile = Template.FindName("PART_plotter3", this) as Plotter2DEx;
+            _palette = Template.FindName("PART_palette", this) as PalettePanel;
+            _lineProfile = Template.FindName("PART_lineGraphProfile", this) as LineGraphEx;
+            _lineTemporal = Template.FindName("PART_lineGraphTemporal", this) as LineGraphEx;
+            _dtSelector = Template.FindName("PART_dataTypeSelector", this) as DataTypeVisualSelector;
+            _tabControl = Template.FindName("PART_Tab", this) as TitledTabControl;
+            ((Button)Template.FindName("PART_btnConfigChange", this)).Click += BtnChange_Click;
+            ((Button)Template.FindName("PART_btnExportBIN", this)).Click += BtnExportBIN_Click;
+            ((Button)Template.FindName("PART_btnExport", this)).Click += BtnExport_Click;
+
+            _plotterMain.VerticalAxis.LabelProvider.CustomFormatter = GetTickLableString;
+            _dvb = new DataVisualBuilder.DataVisualBuilder(_plotterMain, new DataVisual[] {
+                new HeatmapDataVisual((int)OzDataType.O3, "{0:F1}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.Photon, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.NoiseII, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.Pr2, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.Eu, "{0:F1}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.O3ExtM, "{0:F1}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.O3Dial, "{0:F1}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+                new HeatmapDataVisual((int)OzDataType.Snr, "{0:F0}", _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate),
+            });
+
+            // The channel tabs offer the per-channel types one at a time; O3 has its own tab.
+            _dtSelector.NameConvertor = new OzDataTypeNameConverter();
+            _dtSelector.DataTypes = new VisualDataType[] {
+                new VisualDataType((int)OzDataType.Photon, true),
+                new VisualDataType((int)OzDataType.NoiseII, true),
+                new VisualDataType((int)OzDataType.Pr2, true),
+                new VisualDataType((int)OzDataType.Eu, true),
+                new VisualDataType((int)OzDataType.O3ExtM, true),
+                new VisualDataType((int)OzDataType.O3Dial, true),
+                new VisualDataType((int)OzDataType.Snr, true),
+            };
+            // The selector picks its first type now, before the handler is hooked, so that
+            // selection does not replace the O3 of tab 0.
+            _dtSelector.ApplyTemplate();
+            _dtSelector.SelectedDataTypeChanged += _dtSelector_SelectedDataTypeChanged;
+            _tabControl.SelectionChanged += TabControl_SelectionChanged;
+
+            _templated = true;
+            UpdateDataType();
+            Recompute();
+        }
+
         #region Private Method
 
         public void AddNewData(OzRawData raw)
@@ -859,15 +912,14 @@ namespace VELNONIA.OzVisual
                 switch (ozDataType)
                 {
                     case OzDataType.Photon:
-                        // Photon heights are built from the raw length and the raw resolution, not
-                        // from the corrected arrays. After the merge branch, res has paramlength
-                        // entries while ranges has the raw count.
-                        ranges = new ResolutionEx[rawData.CH266.Length];
+                        // Photon heights are built from the corrected arrays, so after the merge
+                        // branch they follow its length and its n times wider resolution.
+                        ranges = new ResolutionEx[oDataChannel.CH266.Length];
                         for (int i = 0; i < ranges.Length; i++)
                         {
                             // The height of bin i is its upper edge. For example, with a
                             // resolution of 7.5, bin 0 sits at 7.5 and bin 1 at 15.
-                            ranges[i] = new ResolutionEx((i + 1) * rawData.Resolution, rawData.Resolution);
+                            ranges[i] = new ResolutionEx((i + 1) * oDataChannel.Resolution, oDataChannel.Resolution);
                         }
                         switch (channel)
                         {

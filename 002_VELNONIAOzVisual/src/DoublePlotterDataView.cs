@@ -86,6 +86,42 @@ namespace VELNONIA.OzVisual
 
         #region Override Functions
 
+        /// <summary>
+        /// Looks up both plotters' parts, builds their heatmaps with BuildeDataVisual and offers
+        /// the algorithms one at a time in each selector.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            _plotterMain1 = Template.FindName("PART_plotterMain1", this) as Plotter2DEx;
+            _plotterProfile1 = Template.FindName("PART_plotterProfile1", this) as Plotter2DEx;
+            _palette1 = Template.FindName("PART_palette1", this) as PalettePanel;
+            _lineProfile1 = Template.FindName("PART_lineProfile1", this) as LineGraphEx;
+            _dtSelector1 = Template.FindName("PART_dtSelector1", this) as DataTypeVisualSelector;
+            _plotterMain2 = Template.FindName("PART_plotterMain2", this) as Plotter2DEx;
+            _plotterProfile2 = Template.FindName("PART_plotterProfile2", this) as Plotter2DEx;
+            _palette2 = Template.FindName("PART_palette2", this) as PalettePanel;
+            _lineProfile2 = Template.FindName("PART_lineProfile2", this) as LineGraphEx;
+            _dtSelector2 = Template.FindName("PART_dtSelector2", this) as DataTypeVisualSelector;
+
+            _plotterMain1.VerticalAxis.LabelProvider.CustomFormatter = GetTickLableString;
+            _plotterMain2.VerticalAxis.LabelProvider.CustomFormatter = GetTickLableString;
+            _dvb1 = BuildeDataVisual(_plotterMain1, _palette1, OnVerticalCursor1ChangedDelegate, null, null, null);
+            _dvb2 = BuildeDataVisual(_plotterMain2, _palette2, OnVerticalCursor2ChangedDelegate, null, null, null);
+
+            VisualDataType[] types = ((OzAlgrithms[])Enum.GetValues(typeof(OzAlgrithms))).Where(a => a != OzAlgrithms.None).Distinct()
+                .Select(a => new VisualDataType((int)a, true)).ToArray();
+            _dtSelector1.NameConvertor = new OzAlgrithmNameConverter();
+            _dtSelector1.DataTypes = types;
+            _dtSelector1.SelectedDataTypeChanged += _dtSelector_SelectedDataTypeChanged;
+            _dtSelector2.NameConvertor = new OzAlgrithmNameConverter();
+            _dtSelector2.DataTypes = types;
+            _dtSelector2.SelectedDataTypeChanged += _dtSelector_SelectedDataTypeChanged;
+
+            _templated = true;
+            OnEnableRangeLimitationChanged();
+        }
+
 
         protected override void OnLoadDataBegin()
         {

@@ -217,6 +217,34 @@ namespace VELNONIA.OzVisual
         LineGraphEx _lineProfile;
         LineGraphEx _lineTemporal;
 
+        /// <summary>
+        /// Looks up the parts, builds one heatmap per algorithm on the main plotter and offers the
+        /// algorithms one at a time; the selector's first pick then sets SelectedAlgrithms.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            _plotterMain = Template.FindName("PART_plotterMain", this) as Plotter2DEx;
+            _plotterSec = Template.FindName("PART_plotterSec", this) as Plotter2DEx;
+            _plotterProfile = Template.FindName("PART_plotterProfile", this) as Plotter2DEx;
+            _palette = Template.FindName("PART_palette", this) as PalettePanel;
+            _lineProfile = Template.FindName("PART_lineProfile", this) as LineGraphEx;
+            _lineTemporal = Template.FindName("PART_lineTemporal", this) as LineGraphEx;
+            _dtSelector = Template.FindName("PART_dtSelector", this) as DataTypeVisualSelector;
+
+            _plotterMain.VerticalAxis.LabelProvider.CustomFormatter = GetTickLableString;
+            VisualDataType[] types = ((OzAlgrithms[])Enum.GetValues(typeof(OzAlgrithms))).Where(a => a != OzAlgrithms.None).Distinct()
+                .Select(a => new VisualDataType((int)a, true)).ToArray();
+            _dvb = new DataVisualBuilder.DataVisualBuilder(_plotterMain, types.Select(t => new HeatmapDataVisual(t.DataType, "{0:F1}",
+                _palette.Palette, OnVerticalCursorChangedDelegate, OnHorizonCursorChangedDelegate)).ToArray());
+            _dtSelector.NameConvertor = new OzAlgrithmNameConverter();
+            _dtSelector.DataTypes = types;
+            _dtSelector.SelectedDataTypeChanged += _dtSelector_SelectedDataTypeChanged;
+
+            _templated = true;
+            OnEnableRangeLimitationChanged();
+        }
+
 
 
         /// <summary>

@@ -242,6 +242,41 @@ namespace VELNONIA.OzVisual
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(RunningParamDataView), new FrameworkPropertyMetadata(typeof(RunningParamDataView)));
         }
+
+        /// <summary>
+        /// Looks up the parts, builds one heatmap per algorithm on the main plotter, offers the
+        /// algorithms one at a time and shows the state data set before the template existed.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            _plotterMain = Template.FindName("PART_plotterMain", this) as Plotter2DEx;
+            _plotterProfile = Template.FindName("PART_plotterProfile", this) as Plotter2DEx;
+            _palette = Template.FindName("PART_palette", this) as PalettePanel;
+            _lineProfile = Template.FindName("PART_lineProfile", this) as LineGraphEx;
+            _dtSelector = Template.FindName("PART_dtSelector", this) as DataTypeVisualSelector;
+            _lineTemperature = Template.FindName("PART_lineTemperature", this) as LineGraphEx;
+            _lineDevTemperature = Template.FindName("PART_lineDevTemperature", this) as LineGraphEx;
+            _lineCoolerTemperature = Template.FindName("PART_lineCoolerTemperature", this) as LineGraphEx;
+            _lineCrystalTemperature = Template.FindName("PART_lineCrystalTemperature", this) as LineGraphEx;
+            _lineHumidity = Template.FindName("PART_lineHumidity", this) as LineGraphEx;
+            _lineDevHumidity = Template.FindName("PART_lineDevHumidity", this) as LineGraphEx;
+            _lineEnergy = Template.FindName("PART_lineEnergy", this) as LineGraphEx;
+            _lineGasPressure = Template.FindName("PART_lineGasPressure", this) as LineGraphEx;
+
+            _plotterMain.VerticalAxis.LabelProvider.CustomFormatter = GetTickLableString;
+            VisualDataType[] types = ((OzAlgrithms[])Enum.GetValues(typeof(OzAlgrithms))).Where(a => a != OzAlgrithms.None).Distinct()
+                .Select(a => new VisualDataType((int)a, true)).ToArray();
+            _dvb = new VELNONIA.DataVisualBuilder.DataVisualBuilder(_plotterMain, types.Select(t => new HeatmapDataVisual(t.DataType, "{0:F1}",
+                _palette.Palette, OnVerticalCursorChangedDelegate)).ToArray());
+            _dtSelector.NameConvertor = new OzAlgrithmNameConverter();
+            _dtSelector.DataTypes = types;
+            _dtSelector.SelectedDataTypeChanged += _dtSelector_SelectedDataTypeChanged;
+
+            _templated = true;
+            OnEnableRangeLimitationChanged();
+            OnStateDatasChanged();
+        }
         #region Tick Marker
         /// <summary>
         /// Formats altitude ticks. For example, 0.5 gives "0.5m", 750 gives "750m" and 2500 gives
@@ -298,8 +333,8 @@ namespace VELNONIA.OzVisual
 
         public override void OnEnableRangeLimitationChanged()
         {
-            // The null checks let this run before the template is applied. In that case the
-            // restriction is not attached later by anything shown here.
+            // The null checks let this run before the template is applied. In that case
+            // OnApplyTemplate runs it again once the plotters exist.
             if (EnableRangeLimit)
             {
                 if (_plotterMain != null) _plotterMain.Restrictions.Add(_plotRangeRestriction);

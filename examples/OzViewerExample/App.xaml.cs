@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace OzViewerExample
+{
+    public partial class App : Application
+    {
+    }
+}
