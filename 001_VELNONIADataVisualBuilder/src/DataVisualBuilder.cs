@@ -90,14 +90,6 @@ namespace VELNONIA.DataVisualBuilder
             }
         }
 
-        public void AddData(int dataType, object data, double pitch, double heading, double resolution, DateTime accquiredAt, GraphProjection prj = GraphProjection.Horizontal)
-        {
-            foreach (var v in _visuals.Where(v => v.DataType == dataType))
-            {
-                v.AddData(dataType, data, pitch, heading, resolution, accquiredAt, prj);
-            }
-        }
-
         public void AddData(int dataType, System.Data.Linq.Binary data, double pitch, double heading, object resolutions, DateTime accquiredAt, GraphProjection prj = GraphProjection.Horizontal)
         {
             foreach (var v in _visuals.Where(v => v.DataType == dataType))

@@ -28,7 +28,7 @@ namespace VELNONIA.OzVisual
     [TemplatePart(Name = "PART_lineGraphProfile", Type = typeof(LineGraphEx))]
     [TemplatePart(Name = "PART_lineGraphTemporal", Type = typeof(LineGraphEx))]    
     [TemplatePart(Name = "PART_listXp", Type = typeof(ListBoxEx))] //光径选择
-    [TemplatePart(Name = "PART_dataTypeSelector", Type = typeof(ListBox))] //数据类型选择
+    [TemplatePart(Name = "PART_dataTypeSelector", Type = typeof(DataTypeVisualSelector))] //数据类型选择
     [TemplatePart(Name = "DataLoader", Type = typeof(DataLoadingNotifier))] //数据下载器
     [TemplatePart(Name = "PART_Tab", Type = typeof(TitledTabControl))]
     [TemplatePart(Name = "PART_btnConfigChange", Type = typeof(Button))] //配置文件变更

@@ -17,7 +17,7 @@ namespace VELNONIA.OzVisual
         /// Every defined algorithm value; offered in full only when the loader runs in diagnostic
         /// mode.
         /// </summary>
-        private  static OzAlgrithms[] TotalAlgorithms = (OzAlgrithms[])Enum.GetValues(typeof(OzAlgrithms));
+        private  static OzAlgrithms[] TotalAlgorithms = ((OzAlgrithms[])Enum.GetValues(typeof(OzAlgrithms))).Distinct().ToArray();
 
         /// <summary>
         /// The subset offered when diagnostic mode is off.

@@ -38,7 +38,7 @@ namespace VELNONIA.OzVisual
 		{			
 			InitializeComponent();
 
-			this.Initialized += new EventHandler(OzDataExportDialog_Initialized);
+			this.Loaded += new RoutedEventHandler(OzDataExportDialog_Initialized);
 			this.Closing += OzDataExportDialog_Closing;
 		}
 

@@ -40,6 +40,7 @@ namespace VELNONIA.OzVisual
             // (default true) must be pushed into the visual state by hand; otherwise the file area
             // stays enabled while defaults are selected.
             OnUseDefaultParamChanged(UseDefaultParam);
+            disableDefaultParams.IsChecked = !UseDefaultParam;
             if (DefaultComputeParam == null)
             {
                 btnCreateDefault.IsEnabled = false;

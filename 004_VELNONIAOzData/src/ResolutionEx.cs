@@ -9,8 +9,6 @@ namespace VELNONIA.OzData
         public float Height { get; set; }
         public float Res { get; set; }
 
-        public ResolutionEx() { }
-
         public ResolutionEx(float height, float res)
         {
             Height = height;

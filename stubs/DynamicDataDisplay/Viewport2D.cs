@@ -28,11 +28,6 @@ namespace Microsoft.Research.DynamicDataDisplay
         {
             obj.SetValue(ContentBoundsProperty, value);
         }
-
-        public static DataRect GetContentBounds(DependencyObject obj)
-        {
-            return (DataRect)obj.GetValue(ContentBoundsProperty);
-        }
     }
 
     /// <summary>

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Windows;
 
 namespace Microsoft.Research.DynamicDataDisplay.DataSources
@@ -12,13 +11,12 @@ namespace Microsoft.Research.DynamicDataDisplay.DataSources
     /// </summary>
     public interface IPointDataSource
     {
-        IEnumerable<Point> GetPoints();
     }
 
     /// <summary>
-    /// Keeps its items in Collection and gives them back as points through the XY mapping (a Point
-    /// item is its own point). DataChanged follows every change of Collection; between
-    /// SuspendUpdate and ResumeUpdate it is held back and raised once on resuming.
+    /// Keeps its items in Collection and the XY mapping it is handed. DataChanged follows every
+    /// change of Collection; between SuspendUpdate and ResumeUpdate it is held back and raised once
+    /// on resuming.
     /// </summary>
     public class ObservableDataSource<T> : IPointDataSource
     {
@@ -44,11 +42,6 @@ namespace Microsoft.Research.DynamicDataDisplay.DataSources
         public void SetXYMapping(Func<T, Point> mapping)
         {
             _mapping = mapping;
-        }
-
-        public IEnumerable<Point> GetPoints()
-        {
-            return _mapping != null ? Collection.Select(_mapping) : Collection.Cast<Point>();
         }
 
         public void SuspendUpdate()
