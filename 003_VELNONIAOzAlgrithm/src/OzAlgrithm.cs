@@ -445,7 +445,7 @@ namespace VELNONIA.OzAlgrithm
                             num_double[i] = i;
                         }
                         // The natural cubic splines need strictly ascending abscissae with at
-                        // least two points each. Extrema always puts a point at 0 first.
+                        // least two points each. Extrema always puts the first and the last sample in.
                         MathNet.Numerics.Interpolation.CubicSpline y1 = MathNet.Numerics.Interpolation.CubicSpline.InterpolateNaturalSorted(spmax1_1, spmax2_2);//max插值
                         MathNet.Numerics.Interpolation.CubicSpline y2 = MathNet.Numerics.Interpolation.CubicSpline.InterpolateNaturalSorted(spmin1_3, spmin2_4);//min插值
                         for (int i = 0; i < num; i++)
@@ -535,8 +535,8 @@ namespace VELNONIA.OzAlgrithm
 
             int max_cot = 1;
             int i = 1;
-            // The last sample is never added as an extremum. The end correction therefore adjusts
-            // the last interior maximum, not a point at the end.
+            // The last sample is added after the loop, so that the end correction acts on the
+            // point at the end.
             while (i < in_data.Length - 1)
             {
                 if (in_data[i - 1] <= in_data[i] && in_data[i] >= in_data[i + 1])
@@ -547,6 +547,9 @@ namespace VELNONIA.OzAlgrithm
                 }
                 i = i + 1;
             }
+            spmax1.Add(in_data.Length - 1);
+            spmax2.Add(in_data[in_data.Length - 1]);
+            max_cot++;
             double[] b = new double[spmax1.Count];
             double[] a = new double[spmax1.Count];
             for (int i1 = 0; i1 < spmax1.Count; i1++)
@@ -592,6 +595,9 @@ namespace VELNONIA.OzAlgrithm
                 }
                 ++j;
             }
+            spmin1.Add(in_data.Length - 1);
+            spmin2.Add(in_data[in_data.Length - 1]);
+            ++min_cot;
             double[] d = new double[spmin1.Count];
             double[] c = new double[spmin1.Count];
             for (int j1 = 0; j1 < spmin1.Count; j1++)

@@ -6,14 +6,15 @@ namespace VELNONIA.OzData
     {
         /// <summary>
         /// Averages the native bins (bin i at height (i + 1) * resolution) into bins interval
-        /// wide from rMin to rMax. Bin k takes the native bins with heights in
+        /// wide from rMin to the end of the data. Bin k takes the native bins with heights in
         /// (rMin + k * interval, rMin + (k + 1) * interval]; its Height is their mean height and its
-        /// Res is interval. Only bins that fit whole below rMax and inside the data are made.
-        /// resolutions is replaced by the averaged bins.
+        /// Res is interval. Only bins that fit whole inside the data are made. rMax does not end
+        /// the grid: C62 takes its reference at the channel's usable range, which lies above it,
+        /// and the ozone step keeps to RMin..RMax itself. resolutions is replaced by the averaged bins.
         /// </summary>
         public static float[] GetData(float[] data, float resolution, float rMin, float rMax, float interval, ref ResolutionEx[] resolutions)
         {
-            int count = Math.Max(0, (int)((Math.Min(rMax, data.Length * resolution) - rMin) / interval));
+            int count = Math.Max(0, (int)((data.Length * resolution - rMin) / interval));
             float[] avg = new float[count];
             resolutions = new ResolutionEx[count];
             for (int k = 0; k < count; k++)

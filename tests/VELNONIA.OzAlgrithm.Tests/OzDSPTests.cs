@@ -61,6 +61,7 @@ public class OzDSPTests
         var p = new OzComputeParam();
         var r = Run(p, true);
         Assert.Equal(30f, r.Resolutions[1] - r.Resolutions[0], 3);
+        Assert.Equal(14988.75f, r.Resolutions.Last());  // (14970, 15000] at the data's end
         AssertOzone(r, p, OzUg);
     }
 
@@ -88,6 +89,19 @@ public class OzDSPTests
         Assert.Equal(noisy.Take(split), result.Take(split));
         Func<float[], double> rough = a => Enumerable.Range(split + 50, 1900 - split).Sum(i => Math.Pow(a[i + 1] - 2 * a[i] + a[i - 1], 2));
         Assert.True(rough(result) < 0.1 * rough(noisy));
+    }
+
+    [Fact]
+    public void Eemd_FarRangeWithSlowTrend_Completes()
+    {
+        // Little noise on the signal's own decay: a sifted far range runs out of interior extrema.
+        float[] signal = Profile(316, 0, noise: 0.1, seed: 3), result = new float[2000], snr = new float[2000];
+        float rMax;
+        OzDSP_Filter_eemd.C2_eemd(signal, null, signal, ref result, 0, snr, null, out rMax, 12000, 14000, Res);
+        int split = (int)(rMax / Res) - 1;
+        Assert.True(split > 20 && split < 1900);
+        Assert.Equal(signal.Take(split), result.Take(split));
+        Assert.All(Enumerable.Range(split, 2000 - split), i => Assert.Equal(signal[i], result[i], 0.1f));
     }
 
     [Fact]
@@ -155,9 +169,13 @@ public class OzDSPTests
         float[] data = Enumerable.Range(0, 100).Select(i => (float)i).ToArray();
         ResolutionEx[] bins = null;
         float[] avg = RangeAvgHelper.GetData(data, Res, 300, 400, 30, ref bins);
-        // (300, 330] holds bins 40..43 at 307.5 .. 330 m; (390, 420] would pass rMax and is left out
-        Assert.Equal(new[] { 41.5f, 45.5f, 49.5f }, avg);
-        Assert.Equal(new[] { 318.75f, 348.75f, 378.75f }, bins.Select(b => b.Height));
+        // (300, 330] holds bins 40..43 at 307.5 .. 330 m; the grid runs past rMax to the data's
+        // end at 750 m, (720, 750] holding bins 96..99
+        Assert.Equal(new[] { 41.5f, 45.5f, 49.5f }, avg.Take(3));
+        Assert.Equal(15, avg.Length);
+        Assert.Equal(97.5f, avg.Last());
+        Assert.Equal(new[] { 318.75f, 348.75f, 378.75f }, bins.Take(3).Select(b => b.Height));
+        Assert.Equal(738.75f, bins.Last().Height);
         Assert.All(bins, b => Assert.Equal(30f, b.Res));
     }
 

@@ -66,18 +66,23 @@ namespace VELNONIA.OzVisual.Tests
             }
         }
 
-        // J7: with a 20 s average, one event per bin that holds records, stamped with the bin end;
-        // bins stop before the last record.
+        // J7: with a 20 s average, one event per bin that holds records, stamped with the bin end,
+        // carrying the product of the bin's averaged records; bins stop before the last record.
         [Fact]
         public void TimeAverageRaisesOneEventPerBin()
         {
-            DataLoaderEx loader = Loader();
-            loader.TimeAverageType = AverageType._20s;
+            DataLoaderEx loader = new DataLoaderEx() { ComputeParam = new OzComputeParam(), TimeAverageType = AverageType._20s };
+            foreach (int s in new[] { 0, 10, 30, 60 })
+                loader.AddRawData(Records.Make(T0.AddSeconds(s)));
+            OzRawData doubled = loader.RawDatas[1];
+            doubled.CH289 = doubled.CH289.Select(v => 2 * v).ToArray();
             NotifyCaculatedDataEventArgs[] data = Load(loader, OzDataType.PR2).OfType<NotifyCaculatedDataEventArgs>().ToArray();
 
             Assert.Equal(new[] { T0.AddSeconds(20), T0.AddSeconds(40) }, data.Select(e => e.AccquiredAt));
-            Assert.Equal(Pr2(loader.RawDatas[0]), data[0].Data.ToFloatArray());
-            Assert.Equal(Pr2(loader.RawDatas[1]), data[1].Data.ToFloatArray());
+            float[] first = Pr2(loader.RawDatas[0]), second = Pr2(doubled), averaged = data[0].Data.ToFloatArray();
+            for (int i = 0; i < Records.Bins; i++)
+                Assert.Equal((first[i] + second[i]) / 2, averaged[i], Math.Abs(first[i]) * 1e-4 + 1e-4);
+            Assert.Equal(Pr2(loader.RawDatas[2]), data[1].Data.ToFloatArray());
         }
 
         [Fact]

@@ -10,39 +10,43 @@ namespace VELNONIA.OzVisual.Tests
     {
         const float Interval = 150f;
 
-        // J6: each product of the 289 channel against the retrieval steps called directly.
+        // J6: the 316 channel's products against the atmosphere that built the record: the
+        // aerosol layer, C61's molecular values, and PR2 as signal times r² over 25 and 100 shots.
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void ChannelProductsFollowTheRetrievalSteps(bool rangeAvg)
+        public void ChannelProductsMatchTheAtmosphere(bool rangeAvg)
         {
-            OzRawData raw = Records.Make(new DateTime(2024, 1, 2, 3, 4, 5));
-            OzComputeParam p = new OzComputeParam();
-            OzChannelComputeParam c = p.Channel289;
-            OzComputer computer = new OzComputer() { ComputeParam = p };
-
-            float[] noise = new float[Records.Bins];
-            OzDSP.C1(raw.CH289, noise, c.RoNMin, c.RoNMax, Records.Res);
-            ResolutionEx[] bins = Records.NativeBins();
-            float[] background = rangeAvg ? RangeAvgHelper.GetData(noise, Records.Res, p.RMin, p.RMax, Interval, ref bins) : noise;
-            float[] pr2 = new float[background.Length];
-            OzDSP.C3(background, 25f, 100, pr2, bins);
-            float rMax, aod;
-            OzDSP.C2(raw.CH289, noise, c.SNRhd, new float[Records.Bins], out rMax, c.RoNMin, c.RoNMax, Records.Res);
-            float[] extM = new float[background.Length], bsM = new float[background.Length];
-            float[] extA = new float[background.Length], extT = new float[background.Length];
-            OzDSP.C62(pr2, 289f, raw.Temperature, raw.Baro, raw.Location.Altitude, 90f, c.Sa, out aod, extM, bsM, extA, extT, rMax, bins);
-            float[] snr = new float[Records.Bins];
-            OzDSP.C2SNR(raw.CH289, snr, c.RoNMin, c.RoNMax, Records.Res);
+            OzRawData raw = Records.Atmosphere(new DateTime(2024, 1, 2, 3, 4, 5));
+            OzComputer computer = new OzComputer() { ComputeParam = new OzComputeParam() };
 
             ResolutionEx[] res = null;
-            Check(background, bins, computer.ComputeRawByEaseNoise(raw, OzChannelType.VIS, rangeAvg, null, Interval, ref res), res);
-            Check(pr2, bins, computer.ComputePR2(raw, OzChannelType.VIS, rangeAvg, null, Interval, ref res), res);
-            Check(extA.Select(v => 1000 * v).ToArray(), bins, computer.ComputeExt(raw, OzChannelType.VIS, out aod, 0, rangeAvg, null, Interval, ref res), res);
-            Check(extM.Select(v => 1000 * v).ToArray(), bins, computer.ComputeOzextM(raw, OzChannelType.VIS, out aod, 0, rangeAvg, null, Interval, ref res), res);
-            Check(bsM.Select(v => 1000 * v).ToArray(), bins, computer.ComputeOzBsM(raw, OzChannelType.VIS, out aod, 0, rangeAvg, null, Interval, ref res), res);
-            // SNR is never range-averaged.
-            Check(snr, Records.NativeBins(), computer.ComputeSNR(raw, OzChannelType.VIS, rangeAvg, null, ref res), res);
+            float aod;
+            float[] ext = computer.ComputeExt(raw, OzChannelType.UV, out aod, 0, rangeAvg, null, Interval, ref res);
+            float[] extM = computer.ComputeOzextM(raw, OzChannelType.UV, out aod, 0, rangeAvg, null, Interval, ref res);
+            float[] bsM = computer.ComputeOzBsM(raw, OzChannelType.UV, out aod, 0, rangeAvg, null, Interval, ref res);
+            float[] pr2 = computer.ComputePR2(raw, OzChannelType.UV, rangeAvg, null, Interval, ref res);
+            Assert.Equal(pr2.Length, res.Length);
+            // From 600 m on, the 150 m bins' mean of 1/r² stays within 2 % of 1/r² at their height.
+            for (int i = 0; i < res.Length && res[i].Height < 2000; i++)
+            {
+                float r = res[i].Height, e, b;
+                if (r < 600)
+                    continue;
+                OzDSP.C61(20, 90, 1013, 0, r, 316, out e, out b);
+                Assert.Equal(1000 * e, extM[i], 1e-7);
+                Assert.Equal(1000 * b, bsM[i], 1e-8);
+                Assert.Equal(1000 * Records.Aerosol(r), ext[i], 0.006);
+                double tau = Enumerable.Range(1, (int)(r / Records.Res)).Sum(k => Records.Res * (Molecular(k * Records.Res) + Records.Aerosol(k * Records.Res)));
+                Assert.InRange(pr2[i] / (5e15 * (b + Records.Aerosol(r) / 50) * Math.Exp(-2 * tau) / 2500 / 1e6), 0.98, 1.02);
+            }
+        }
+
+        static double Molecular(float r)
+        {
+            float e, b;
+            OzDSP.C61(20, 90, 1013, 0, r, 316, out e, out b);
+            return e;
         }
 
         // J6: ozone comes on the bins handed back, and in ppb as 22.4/48 of µg/m³.
@@ -56,18 +60,12 @@ namespace VELNONIA.OzVisual.Tests
 
             ResolutionEx[] res = null;
             float[] ug = computer.ComputeOz(raw, rangeAvg, null, OzDataUnit.ug_m3, ref res, Interval, true);
-            Assert.Equal(rangeAvg ? 18 : Records.Bins, ug.Length);
+            Assert.Equal(rangeAvg ? 98 : Records.Bins, ug.Length);
             Assert.Equal(ug.Length, res.Length);
             float[] ppb = computer.ComputeOz(raw, rangeAvg, null, OzDataUnit.DU, ref res, Interval, true);
             Assert.Equal(ug.Select(v => 22.4f * v / 48.00f), ppb);
             Assert.Contains(ug, v => v != 0);
         }
 
-        static void Check(float[] expected, ResolutionEx[] expectedBins, float[] actual, ResolutionEx[] actualBins)
-        {
-            Assert.Equal(actual.Length, actualBins.Length);
-            Assert.Equal(expectedBins.Select(b => b.Height), actualBins.Select(b => b.Height));
-            Assert.Equal(expected, actual);
-        }
     }
 }
