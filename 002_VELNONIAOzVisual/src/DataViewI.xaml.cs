@@ -92,7 +92,7 @@ namespace VELNONIA.OzVisual
         }
 
         public static readonly DependencyProperty SelectedDateTimeProperty = DependencyProperty.Register(
-            "SelectedDateTime", typeof(double), typeof(DataViewI), new UIPropertyMetadata(0.0d));
+            "SelectedDateTime", typeof(double), typeof(DataViewI), new UIPropertyMetadata(0.0d, OnSelectedDateTimePropertyChanged));
 
         /// <summary>
         /// 绘图板中显示中的垂直光标位置(文本显示在选中数据上方)，用于替代HeatmapBox中的VerticalCursor属性，外部使用此属性控制垂直光标位置
@@ -102,6 +102,13 @@ namespace VELNONIA.OzVisual
         {
             get { return (double)GetValue(SelectedDateTimeProperty); }
             set { SetValue(SelectedDateTimeProperty, value); }
+        }
+
+        private static void OnSelectedDateTimePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
+        {
+            DataViewI viewI = (DataViewI)sender;
+            if (viewI._templated)
+                viewI._plotterMain.VerticalCursor.Value = (double)args.NewValue;
         }
 
         public static readonly DependencyProperty HeatmapTitleProperty = DependencyProperty.Register(

@@ -253,8 +253,8 @@ namespace VELNONIA.OzVisual
 						break;
 				}
 				break;
-				// No result is set here, so this type produces no file.
 				case OzDataType.BackgroundSignal:
+				resultSignal = this._computer.ComputeRawByEaseNoise(actualData, channel, UseRangeInterval, Ranges, RangeAverageInterval1, ref resItems);
 				break;
 				case OzDataType.Extinction:
 				// ref_height is passed as NaN.
@@ -280,12 +280,11 @@ namespace VELNONIA.OzVisual
 				}
 				if (channelSignal != null)
 				{
-					float[] Backscatter266 = new float[channelSignal.Length];
-					float[] Backscatter289 = new float[channelSignal.Length];
-					float[] Backscatter316 = new float[channelSignal.Length];
-					float[] resultChannel = new float[channelSignal.Length];
-					resultSignal = resultChannel;
+					resultSignal = this._computer.ComputeOzextM(actualData, channel, out ref_ext, ref_height, UseRangeInterval, Ranges, RangeAverageInterval1, ref resItems);
 				}
+				break;
+				case OzDataType.NR:
+				resultSignal = this._computer.ComputeOzBsM(actualData, channel, out ref_ext, ref_height, UseRangeInterval, Ranges, RangeAverageInterval1, ref resItems);
 				break;
 				case OzDataType.SquaredSignal:
 				resultSignal = this._computer.ComputePR2(actualData, channel, UseRangeInterval, Ranges, RangeAverageInterval1, ref resItems);
