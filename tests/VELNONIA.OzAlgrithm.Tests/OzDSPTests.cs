@@ -78,15 +78,23 @@ public class OzDSPTests
         Assert.True(err(smooth) < 0.3 * err(noisy));
     }
 
+    // Runs C2_eemd on input: the split lies inside the profile and the near range below it comes back unchanged.
+    static float[] EemdKeepingNearRange(float[] input, out int split)
+    {
+        float[] result = new float[2000];
+        float rMax;
+        OzDSP_Filter_eemd.C2_eemd(input, null, input, ref result, 0, new float[2000], null, out rMax, 12000, 14000, Res);
+        split = (int)(rMax / Res) - 1;
+        Assert.True(split > 20 && split < 1900);
+        Assert.Equal(input.Take(split), result.Take(split));
+        return result;
+    }
+
     [Fact]
     public void Eemd_KeepsNearRange_SmoothsFarRange()
     {
-        float[] noisy = Profile(316, 0, noise: 20, seed: 2), result = new float[2000], snr = new float[2000];
-        float rMax;
-        OzDSP_Filter_eemd.C2_eemd(noisy, null, noisy, ref result, 0, snr, null, out rMax, 12000, 14000, Res);
-        int split = (int)(rMax / Res) - 1;
-        Assert.True(split > 20 && split < 1900);
-        Assert.Equal(noisy.Take(split), result.Take(split));
+        int split;
+        float[] noisy = Profile(316, 0, noise: 20, seed: 2), result = EemdKeepingNearRange(noisy, out split);
         Func<float[], double> rough = a => Enumerable.Range(split + 50, 1900 - split).Sum(i => Math.Pow(a[i + 1] - 2 * a[i] + a[i - 1], 2));
         Assert.True(rough(result) < 0.1 * rough(noisy));
     }
@@ -95,12 +103,8 @@ public class OzDSPTests
     public void Eemd_FarRangeWithSlowTrend_Completes()
     {
         // Little noise on the signal's own decay: a sifted far range runs out of interior extrema.
-        float[] signal = Profile(316, 0, noise: 0.1, seed: 3), result = new float[2000], snr = new float[2000];
-        float rMax;
-        OzDSP_Filter_eemd.C2_eemd(signal, null, signal, ref result, 0, snr, null, out rMax, 12000, 14000, Res);
-        int split = (int)(rMax / Res) - 1;
-        Assert.True(split > 20 && split < 1900);
-        Assert.Equal(signal.Take(split), result.Take(split));
+        int split;
+        float[] signal = Profile(316, 0, noise: 0.1, seed: 3), result = EemdKeepingNearRange(signal, out split);
         Assert.All(Enumerable.Range(split, 2000 - split), i => Assert.Equal(signal[i], result[i], 0.1f));
     }
 
