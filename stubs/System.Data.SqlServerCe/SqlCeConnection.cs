@@ -1,66 +1,46 @@
-// Stand-in for SQL Server Compact (embedded database engine): keeps the connection settings, has no engine.
-using System.Data.Common;
+// Stand-in for SQL Server Compact (embedded database engine): a small working replacement that stores
+// through SQLite, so a .ozr file written here is a SQLite file.
+using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
 {
     /// <summary>
-    /// A connection to a SQL Server Compact file. It keeps its connection string and open state;
-    /// there is no database engine behind it, so commands and transactions are not supported.
+    /// A connection to a SQL Server Compact file, opened as the SQLite file named by its Data Source;
+    /// the size limits are not passed on. LINQ to SQL picks its SQL CE mode from this type's name.
     /// </summary>
-    public class SqlCeConnection : DbConnection
+    public class SqlCeConnection : SqliteConnection
     {
-        ConnectionState _state = ConnectionState.Closed;
-
         public SqlCeConnection(string connectionString)
+            : base(new SqliteConnectionStringBuilder() { DataSource = new SqlCeConnectionStringBuilder() { ConnectionString = connectionString }.DataSource }.ConnectionString)
         {
-            ConnectionString = connectionString;
+        }
+    }
+
+    /// <summary>
+    /// Makes the empty database file; LINQ to SQL creates it through this type and then issues its
+    /// own CREATE TABLE statements.
+    /// </summary>
+    public class SqlCeEngine
+    {
+        readonly string _connectionString;
+
+        public SqlCeEngine(string connectionString)
+        {
+            _connectionString = connectionString;
         }
 
-        public override string ConnectionString { get; set; }
-
-        public override string DataSource
+        public void CreateDatabase()
         {
-            get { return new SqlCeConnectionStringBuilder() { ConnectionString = ConnectionString }.DataSource; }
+            using (SqlCeConnection conn = new SqlCeConnection(_connectionString))
+                conn.Open();
         }
+    }
 
-        public override string Database
-        {
-            get { return DataSource; }
-        }
-
-        public override string ServerVersion
-        {
-            get { throw new NotSupportedException("No SQL Server Compact engine in this stand-in."); }
-        }
-
-        public override ConnectionState State
-        {
-            get { return _state; }
-        }
-
-        public override void Open()
-        {
-            _state = ConnectionState.Open;
-        }
-
-        public override void Close()
-        {
-            _state = ConnectionState.Closed;
-        }
-
-        public override void ChangeDatabase(string databaseName)
-        {
-            throw new NotSupportedException("No SQL Server Compact engine in this stand-in.");
-        }
-
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
-        {
-            throw new NotSupportedException("No SQL Server Compact engine in this stand-in.");
-        }
-
-        protected override DbCommand CreateDbCommand()
-        {
-            throw new NotSupportedException("No SQL Server Compact engine in this stand-in.");
-        }
+    /// <summary>
+    /// The reader type LINQ to SQL's SQL CE mode asks this assembly for. No job reads a .ozr back,
+    /// so it has no members of its own.
+    /// </summary>
+    public abstract class SqlCeDataReader : System.Data.Common.DbDataReader
+    {
     }
 }

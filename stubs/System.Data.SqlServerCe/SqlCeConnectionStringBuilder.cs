@@ -1,4 +1,4 @@
-// Stand-in for SQL Server Compact (embedded database engine): keeps the connection settings, has no engine.
+// Stand-in for SQL Server Compact (embedded database engine): a small working replacement that stores through SQLite.
 using System.Data.Common;
 
 namespace System.Data.SqlServerCe

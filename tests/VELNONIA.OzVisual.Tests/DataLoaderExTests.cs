@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -121,6 +123,36 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal(9, names.Length);
             foreach (string set in new[] { "_" + OzChannelType.CH266 + OzDataType.CO3, "_" + OzChannelType.CH289 + OzDataType.PR2, "_" + OzChannelType.CH316 + OzDataType.EXT })
                 Assert.Equal(3, names.Count(n => n.EndsWith(set + ".csv")));
+        }
+
+        // J9: the raw export writes the device row and the records inside the sailing's window,
+        // which wins over the range and takes both its ends.
+        [Fact]
+        public void ExportDataWritesTheSailingWindowToAnOzrFile()
+        {
+            DataLoaderEx loader = Loader();
+            loader.DevName = "lidar";
+            string path = Path.Combine(NewDir(), "a.ozr");
+            List<int> progress = new List<int>();
+            Sailing sailing = new Sailing() { StartAt = T0.AddSeconds(30), EndAt = T0.AddSeconds(60), Location = new GeoLocation() };
+            loader.ExportData(new DateTimeRange() { StartTime = T0, EndTime = T0 }, sailing, path, "first export", progress.Add);
+
+            Assert.Equal(100, progress.Last());
+            using (SqlCeConnection conn = new SqlCeConnection("Data Source=" + path))
+            {
+                conn.Open();
+                DbCommand cmd = conn.CreateCommand();
+                cmd.CommandText = "SELECT Comment FROM Oz_dev";
+                Assert.Equal("first export", cmd.ExecuteScalar());
+                cmd.CommandText = "SELECT COUNT(*) FROM Oz_sailing";
+                Assert.Equal(1L, cmd.ExecuteScalar());
+                cmd.CommandText = "SELECT Ch_316 FROM Oz_raw ORDER BY AcquiredAt";
+                List<byte[]> rows = new List<byte[]>();
+                using (DbDataReader reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        rows.Add((byte[])reader[0]);
+                Assert.Equal(loader.RawDatas.Skip(1).Select(r => r.CH316.ToBinary().ToArray()), rows);
+            }
         }
 
         static string NewDir()
