@@ -415,6 +415,7 @@ namespace VELNONIA.OzAlgrithm
             float r;
             int noRaw = pr.Length;
             float a = 10000;
+            float rA = float.MaxValue;
             AOD = 0;
             int noA = 0;
             // With no usable range, every output array keeps the values it came in with.
@@ -425,27 +426,31 @@ namespace VELNONIA.OzAlgrithm
                 r = resolutions[i].Height;
                 C61(temperature, pitch, pressure, altitude, r, l, out extM[i], out bsM[i]);
                 // a is the smallest ratio of signal to molecular backscatter, taken past 100 m and
-                // over bins with signal above 0.5. It stays 10000 if no bin qualifies.
+                // over bins with signal above 0.5, and rA the height of its bin. If no bin
+                // qualifies, a stays 10000 and rA float.MaxValue.
                 if (r > 100 && pr[i] > 0.5f)
                 {
                     float A = pr[i] / bsM[i];
                     if (A < a)
+                    {
                         a = A;
+                        rA = r;
+                    }
                 }
             }
-            // The bin nearest a in height becomes the reference when a is below rMax; otherwise
-            // the bin nearest rMax is used. The last bin is never chosen by these scans.
-            if (a < rMax)
+            // The bin of the smallest ratio becomes the reference when it lies below rMax;
+            // otherwise the bin nearest rMax is used. The last bin is never chosen by these scans.
+            if (rA < rMax)
             {
                 for (int j = 0; j < noRaw - 1; j++)
                 {
-                    if (resolutions[j].Height == a)
+                    if (resolutions[j].Height == rA)
                     {
                         noA = j;
                     }
-                    else if (resolutions[j].Height < a && a < resolutions[j + 1].Height)
+                    else if (resolutions[j].Height < rA && rA < resolutions[j + 1].Height)
                     {
-                        if (resolutions[j].Height - a < resolutions[j + 1].Height - a)
+                        if (rA - resolutions[j].Height < resolutions[j + 1].Height - rA)
                         {
                             noA = j;
                         }

@@ -159,6 +159,19 @@ public class OzDSPTests
     }
 
     [Fact]
+    public void C62_WithNoBinUnderTheRatioCap_StartsAtRMax()
+    {
+        // Signal to molecular backscatter stays far above 10000 in every bin: the inversion starts at
+        // rMax (15 km), with half the negative log slope of the signal there, not at the 10 km bin.
+        var bins = Enumerable.Range(1, 20).Select(k => new ResolutionEx(k * 1000f, 1000f)).ToArray();
+        var pr = Enumerable.Range(0, 20).Select(i => 100f * (float)Math.Exp(-0.1 * i)).ToArray();
+        float[] extA = new float[20];
+        float aod;
+        OzDSP.C62(pr, 316, 20, 1013, 0, 90, 50, out aod, new float[20], new float[20], extA, new float[20], 15000, bins);
+        Assert.Equal(0.5 * 0.1 / 1000, extA[14], 1e-8);
+    }
+
+    [Fact]
     public void C0_OffsetShiftsByOffsetOverResolutionBins()
     {
         var shifted = Run(new OzComputeParam { Offset = 100 }, false).CH266RawNoNoise;  // 100 / 7.5 = 13 bins
