@@ -390,12 +390,12 @@ namespace VELNONIA.OzAlgrithm
             // A barometric pressure profile scaled from the ground pressure by height.
             pressure0 = pressure * (float)Math.Pow(1 - height / 44331d, 5.26317);
             // Temperature falls by 6.5 per km up to 11 km, is held at the ground value minus 71.5
-            // up to 20 km, then rises 1 per km. At 30 km and above, temperature0 is left at 0.
+            // up to 20 km, then rises 1 per km.
             if (height < 11000)
                 temperature0 = temperature - 0.65f * height/100;
             else if (height < 20000)
                 temperature0 = temperature - 71.5f;
-            else if (height < 30000)
+            else
                 temperature0 = temperature - 71.5f + (height - 20000) / 1000;
             // l is in nm, so 1e7 / l is the wavenumber in cm^-1. The extinction scales with its
             // 4.017th power and with density, taken as pressure over temperature.
@@ -469,7 +469,7 @@ namespace VELNONIA.OzAlgrithm
                         noA = j;
                     else if (resolutions[j].Height < rMax && rMax < resolutions[j + 1].Height)
                     {
-                        if (resolutions[j].Height - rMax < resolutions[j + 1].Height - rMax)
+                        if (rMax - resolutions[j].Height < resolutions[j + 1].Height - rMax)
                         {
                             noA = j;
                         }
@@ -491,7 +491,7 @@ namespace VELNONIA.OzAlgrithm
                 }
                 if (resolutions[j].Height < rMax && rMax < resolutions[j + 1].Height)
                 {
-                    if (resolutions[j].Height - rMax < resolutions[j + 1].Height - rMax)
+                    if (rMax - resolutions[j].Height < resolutions[j + 1].Height - rMax)
                     {
                         rEndIdx = j;
                     }
@@ -555,7 +555,7 @@ namespace VELNONIA.OzAlgrithm
                 }
                 else if (resolutions[i].Height < rMin && rMin < resolutions[i + 1].Height)
                 {
-                    if (resolutions[i].Height - rMin < resolutions[i + 1].Height - rMin)
+                    if (rMin - resolutions[i].Height < resolutions[i + 1].Height - rMin)
                     {
                         rMinIdx = i;
                     }
@@ -576,7 +576,7 @@ namespace VELNONIA.OzAlgrithm
                 {
                     // On a tie this picks the lower bin, while the rMin search picks the upper
                     // one.
-                    if (resolutions[i].Height - rMax <= resolutions[i + 1].Height - rMax)
+                    if (rMax - resolutions[i].Height <= resolutions[i + 1].Height - rMax)
                     {
                         rMaxIdx = i;
                     }
