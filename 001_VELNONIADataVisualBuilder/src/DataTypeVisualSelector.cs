@@ -132,7 +132,7 @@ namespace VELNONIA.DataVisualBuilder
         }
 
         /// <summary>
-        /// This only turns items on for set bits and never clears the others. Suspending stops the
+        /// This turns items on for set bits and off for the others. Suspending stops the
         /// item callbacks from writing the mask back while it is being applied.
         /// </summary>
         private void OnSelectedDataTypeChanged()
@@ -148,6 +148,10 @@ namespace VELNONIA.DataVisualBuilder
                 if ((item.DataType & SelectedDataType) != 0)
                 {
                     item.IsSelected = true;
+                }
+                else
+                {
+                    item.IsSelected = false;
                 }
             }
 
