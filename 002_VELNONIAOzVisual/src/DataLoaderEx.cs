@@ -195,10 +195,10 @@ namespace VELNONIA.OzVisual
                 LoadingCaculatedDataBegin(this, new EventArgs());
         }
 
-        protected void NotifyLoadingCaculatedDataEnd()
+        protected void NotifyLoadingCaculatedDataEnd(Exception error)
         {
             if (null != this.LoadingCaculatedDataEnd)
-                LoadingCaculatedDataEnd(this, new EventArgs());
+                LoadingCaculatedDataEnd(this, new AsyncCompletedEventArgs(error, false, null));
         }
 
         protected void NotifyCaculatedDataLoaded(OzChannelType channel, OzDataType dataType, DateTime accquiredAt, Binary data,
@@ -248,18 +248,26 @@ namespace VELNONIA.OzVisual
                     // Begin, end and every CaculatedDataLoaded event are raised on the worker
                     // thread, so WPF handlers must marshal to the dispatcher before touching UI
                     // objects.
-                    NotifyLoadingCaculatedDataBegin();
+                    Exception error = null;
+                    try
+                    {
+                        NotifyLoadingCaculatedDataBegin();
 
-                    // With OzDataType.None, listeners still get the begin and end events but no
-                    // data.
-                    if (dataType != OzDataType.None)
-                        OnRequestLoadCaculatedData(channel, dataType, range);
+                        // With OzDataType.None, listeners still get the begin and end events but no
+                        // data.
+                        if (dataType != OzDataType.None)
+                            OnRequestLoadCaculatedData(channel, dataType, range);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
 
-                    NotifyLoadingCaculatedDataEnd();
-                    // The field is cleared from inside DoWork, so a new request can start just
-                    // before this worker has fully finished. An exception thrown above skips this
-                    // line and blocks every later load.
+                    // The field is cleared from inside DoWork, before the end event, so a listener
+                    // can start the next load from that event. A failed load ends too, and its end
+                    // event carries the error.
                     _loadCaculatedDataThread = null;
+                    NotifyLoadingCaculatedDataEnd(error);
                 };
                 _loadCaculatedDataThread.RunWorkerAsync();
             }
@@ -564,7 +572,8 @@ namespace VELNONIA.OzVisual
             }
 
             if (callback != null)
-                callback(fts, channel, ozDataType, rawData.AcquiredAt, 90f, 0f, lstHeights.ToArray(), rawData.Location.Longitude, rawData.Location.Latitude, rawData.Location.Altitude, progress);
+                callback(fts, channel, ozDataType, rawData.AcquiredAt, 90f, 0f, lstHeights.ToArray(), rawData.Location == null ? 0f : rawData.Location.Longitude,
+                    rawData.Location == null ? 0f : rawData.Location.Latitude, rawData.Location == null ? 0f : rawData.Location.Altitude, progress);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data.Common;
 using System.Data.SqlServerCe;
 using System.IO;
@@ -91,6 +92,25 @@ namespace VELNONIA.OzVisual.Tests
         public void NoneGivesBeginAndEndOnly()
         {
             Assert.Equal(new object[] { "begin", "end" }, Load(Loader(), OzDataType.None));
+        }
+
+        // J7: a record without location loads at 0, 0, 0; a failing record (longer than the
+        // calibration curves) still ends the load, whose end carries the error, and the next load runs.
+        [Fact]
+        public void LoadsAfterAMissingLocationOrAFailure()
+        {
+            DataLoaderEx loader = Loader();
+            loader.RawDatas[0].Location = null;
+            loader.RawDatas[1].CH266 = new float[Records.Bins + 1];
+            Exception error = null;
+            loader.LoadingCaculatedDataEnd += (s, e) => error = ((AsyncCompletedEventArgs)e).Error;
+
+            NotifyCaculatedDataEventArgs[] data = Load(loader, OzDataType.PR2).OfType<NotifyCaculatedDataEventArgs>().ToArray();
+            Assert.Equal(new[] { 0f, 0f, 0f }, new[] { data.Single().Longitude, data[0].Latitude, data[0].Altitude });
+            Assert.IsType<IndexOutOfRangeException>(error);
+            loader.RawDatas.RemoveAt(1);
+            Assert.Equal(2, Load(loader, OzDataType.PR2).OfType<NotifyCaculatedDataEventArgs>().Count());
+            Assert.Null(error);
         }
 
         // J8: one CSV per record, named by time, channel and type, laid out as header, metadata,
