@@ -532,9 +532,9 @@ namespace VELNONIA.OzVisual
                 DateTime total_dataTime = RawDatas.Last().AcquiredAt;
                 DateTime dtLast = avgTimer.StartTime;
 
-                // Each bin covers the interval [dtLast, dt). The loop ends before total_dataTime,
-                // so records at or after the final boundary are never averaged.
-                for (DateTime dt = avgTimer.Current; dt < total_dataTime; dt = avgTimer.Next)
+                // Each bin covers the interval [dtLast, dt). The loop ends after the bin that
+                // holds total_dataTime, so the last record is averaged too.
+                for (DateTime dt = avgTimer.Current; dtLast <= total_dataTime; dt = avgTimer.Next)
                 {
                     generator.BeginSum();
                     var dlist = from w in lstSorted

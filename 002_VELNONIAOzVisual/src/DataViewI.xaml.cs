@@ -773,10 +773,9 @@ namespace VELNONIA.OzVisual
                     var endTime = RawDatas.Last().AcquiredAt;
                     
                     DateTime dtLast = t.StartTime;
-                    // The loop stops once a bucket boundary reaches the last time. Readings at or
-                    // after the final boundary, including the last reading itself, fall into no
-                    // bucket.
-                    for (var dt = t.Current; dt < endTime; dt = t.Next)
+                    // The loop stops after the bucket that holds the last time, so the last
+                    // reading is averaged and shown too.
+                    for (var dt = t.Current; dtLast <= endTime; dt = t.Next)
                     {
                         //sum
                         avgGenner.BeginSum();

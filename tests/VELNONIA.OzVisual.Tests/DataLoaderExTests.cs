@@ -70,7 +70,7 @@ namespace VELNONIA.OzVisual.Tests
         }
 
         // J7: with a 20 s average, one event per bin that holds records, stamped with the bin end,
-        // carrying the product of the bin's averaged records; bins stop before the last record.
+        // carrying the product of the bin's averaged records; the last bin holds the last record.
         [Fact]
         public void TimeAverageRaisesOneEventPerBin()
         {
@@ -81,11 +81,12 @@ namespace VELNONIA.OzVisual.Tests
             doubled.CH289 = doubled.CH289.Select(v => 2 * v).ToArray();
             NotifyCaculatedDataEventArgs[] data = Load(loader, OzDataType.PR2).OfType<NotifyCaculatedDataEventArgs>().ToArray();
 
-            Assert.Equal(new[] { T0.AddSeconds(20), T0.AddSeconds(40) }, data.Select(e => e.AccquiredAt));
+            Assert.Equal(new[] { T0.AddSeconds(20), T0.AddSeconds(40), T0.AddSeconds(80) }, data.Select(e => e.AccquiredAt));
             float[] first = Pr2(loader.RawDatas[0]), second = Pr2(doubled), averaged = data[0].Data.ToFloatArray();
             for (int i = 0; i < Records.Bins; i++)
                 Assert.Equal((first[i] + second[i]) / 2, averaged[i], Math.Abs(first[i]) * 1e-4 + 1e-4);
             Assert.Equal(Pr2(loader.RawDatas[2]), data[1].Data.ToFloatArray());
+            Assert.Equal(Pr2(loader.RawDatas[3]), data[2].Data.ToFloatArray());
         }
 
         [Fact]
