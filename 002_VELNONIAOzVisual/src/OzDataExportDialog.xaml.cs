@@ -136,6 +136,8 @@ namespace VELNONIA.OzVisual
 
 			_thr = new Thread(new ParameterizedThreadStart((param) =>
 			{
+				try
+				{
 				// CreateDirectory also creates missing parent folders.
 				if (!Directory.Exists(_filePath))
 					Directory.CreateDirectory(_filePath);
@@ -156,8 +158,14 @@ namespace VELNONIA.OzVisual
 						this.progressBar.Value = (i + 1) * 100.0f / RawDatas.Count;
 					}));
 				}
+				}
+				catch (Exception ex)
+				{
+					// Files written before the failure stay on disk.
+					Dispatcher.BeginInvoke(new Action(() => MessageBox.Show(string.Format("导出操作异常：\n{0}", ex.Message))));
+				}
 
-				// Buttons are re-enabled whether the loop finished or was stopped.
+				// Buttons are re-enabled whether the loop finished, was stopped or failed.
 				Dispatcher.BeginInvoke(new Action(() =>
 				{
                     btnExport.IsEnabled = true;

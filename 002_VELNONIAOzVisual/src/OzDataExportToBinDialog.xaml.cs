@@ -36,8 +36,8 @@ namespace VELNONIA.OzVisual
 
 
 		/// <summary>
-		/// Blocks the UI thread until the worker ends; the stop flag is not read by this dialog's
-		/// worker, so closing waits for the whole export.
+		/// Blocks the UI thread until the worker ends; the worker reads the stop flag before each
+		/// row, so closing waits for the current row only.
 		/// </summary>
 		void OzDataExportDialog_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
@@ -91,6 +91,8 @@ namespace VELNONIA.OzVisual
 
 			_thr = new Thread(new ParameterizedThreadStart((param) =>
 			{                
+                try
+                {
                 SqlCeConnectionStringBuilder cb = new SqlCeConnectionStringBuilder();
                 // Both limits are in megabytes for SQL Server Compact.
                 cb.TempFileMaxSize = 1024;
@@ -119,8 +121,9 @@ namespace VELNONIA.OzVisual
                         db.SubmitChanges();
 
                         // SubmitChanges runs per row, so each measurement is committed on its own
-                        // and a failure leaves the earlier rows in the file.
-                        for (int i = 0; i < RawDatas.Count; i++)
+                        // and a failure leaves the earlier rows in the file. Closing the dialog
+                        // sets _bStop, which ends the loop after the current row.
+                        for (int i = 0; i < RawDatas.Count && !_bStop; i++)
                         {
                             var table = db.Oz_raw;
                             var data = new Oz_raw();
@@ -162,10 +165,22 @@ namespace VELNONIA.OzVisual
                             }));
                         }
                     }
-                    // Buttons are re-enabled only when the database work completes without an
-                    // exception.
+                    // Buttons are re-enabled here when the database work completes, and in the
+                    // catch below when it fails.
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        btnExport.IsEnabled = true;
+                        btnSelectFile.IsEnabled = true;
+                    }));
+                }
+                }
+                catch (Exception ex)
+                {
+                    // A failed export is shown and the buttons come back, so another export can
+                    // be started; rows written before the failure stay in the file.
+                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        MessageBox.Show(string.Format("导出操作异常：\n{0}", ex.Message));
                         btnExport.IsEnabled = true;
                         btnSelectFile.IsEnabled = true;
                     }));
