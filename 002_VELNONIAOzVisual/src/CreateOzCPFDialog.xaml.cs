@@ -337,11 +337,22 @@ namespace VELNONIA.OzVisual
 
             // With no file name, the file goes to OzComputeParam.ozcpf in the application base
             // folder, overwriting any existing one.
-            if (string.IsNullOrEmpty(FileName))
-                FileName = string.Format("{0}{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "OzComputeParam.ozcpf");
+            string fileName = FileName;
+            if (string.IsNullOrEmpty(fileName))
+                fileName = string.Format("{0}{1}", AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "OzComputeParam.ozcpf");
 
-            // A write error here is not caught, unlike in Save As.
-            Serializer.ToXMLFile<OzComputeParam>(_computeParam, FileName);
+            // As in Save As, FileName is set only once the file is written; a write error is
+            // shown and the dialog stays open with the edited parameters.
+            try
+            {
+                Serializer.ToXMLFile<OzComputeParam>(_computeParam, fileName);
+                FileName = fileName;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(string.Format("保存文件失败，请重试。\n{0}", ex.Message));
+                return;
+            }
             DialogResult = true;
             Close();
         }
