@@ -2,6 +2,7 @@ using VELNONIA.OzData;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Data.Linq;
 using LidarWare.Tools;
 using System.IO;
@@ -426,14 +427,16 @@ namespace VELNONIA.OzVisual
                     using (StreamWriter sw = new StreamWriter(fullPath))
                     {
                         sw.WriteLine("Datetime,Range Resolution,Temperature,Pressure,Altitude");
-                        sw.WriteLine("{0},{1},{2},{3},{4}", rawDatas[j].AcquiredAt, rawDatas[j].Resolution, rawDatas[j].Temperature, rawDatas[j].Baro,
-                            rawDatas[j].Location == null ? 0f : rawDatas[j].Location.Altitude);
+                        // Numbers are written with a decimal point in any culture, so they never add a
+                        // column; the time keeps the local format.
+                        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4}", rawDatas[j].AcquiredAt.ToString(), rawDatas[j].Resolution, rawDatas[j].Temperature, rawDatas[j].Baro,
+                            rawDatas[j].Location == null ? 0f : rawDatas[j].Location.Altitude));
                         sw.WriteLine("Height(Meter),Value");
 
                         for (int k = 0; k < ret.Length; k++)
                         {
                             // Assumes that resolutions is at least as long as the result.
-                            sw.WriteLine("{0:F0},{1:F2}", resolutions[k].Height, ret[k]);
+                            sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:F0},{1:F2}", resolutions[k].Height, ret[k]));
                         }
                     }
 

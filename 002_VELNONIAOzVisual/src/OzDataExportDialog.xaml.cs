@@ -4,6 +4,7 @@ using VELNONIA.OzData;
 using LidarWare.Tools;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -324,10 +325,11 @@ namespace VELNONIA.OzVisual
             using (StreamWriter sw = new StreamWriter(fname))
             {
                 // Header line with the measurement metadata; altitude is 0 when there is no
-                // location.
+                // location. Numbers are written with a decimal point in any culture, so they never
+                // add a column; the time keeps the local format.
                 sw.WriteLine("Datetime,Range Resolution,Temperature,Pressure,Altitude");
-                sw.WriteLine("{0},{1},{2},{3},{4}", actualData.AcquiredAt, actualData.Resolution,
-                    actualData.Temperature, actualData.Baro, actualData.Location == null ? 0.0f : actualData.Location.Altitude);
+                sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4}", actualData.AcquiredAt.ToString(), actualData.Resolution,
+                    actualData.Temperature, actualData.Baro, actualData.Location == null ? 0.0f : actualData.Location.Altitude));
                 string heights = "";
                 for (int i = 0; i < resultSignal.Length; i++)
                 {
@@ -342,7 +344,7 @@ namespace VELNONIA.OzVisual
                 {
                     // Height of bin i is (i + 1) * Resolution, e.g. Resolution 7.5 gives 7.5, 15,
                     // 22.5; heights print without decimals and values with two.
-                    sw.WriteLine("{0:F0},{1:F2}", (i + 1) * actualData.Resolution, resultSignal[i]);
+                    sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:F0},{1:F2}", (i + 1) * actualData.Resolution, resultSignal[i]));
                 }
             }
 		}
