@@ -65,6 +65,10 @@ namespace VELNONIA.OzVisual
         /// </summary>
         private FixedVerticalRangeRestriction _plotRangeRestriction = new FixedVerticalRangeRestriction(0, 3000);
         private int _loadedCount = 0;
+        /// <summary>
+        /// A reading that fails to compute is reported once per Recompute, not once per reading.
+        /// </summary>
+        private bool _computeErrorShown = false;
 
         static DataViewI()
         {
@@ -738,6 +742,7 @@ namespace VELNONIA.OzVisual
         {
             if (!_templated) return;
             if (DataLoader == null) return;
+            _computeErrorShown = false;
 
             // The graph has to be cleared and recreated for the current data type before any data
             // is added. Otherwise old points or the old type's graph stay on screen.
@@ -1043,9 +1048,13 @@ namespace VELNONIA.OzVisual
                     _dvb.AddData((int)_dataType, res, 90, 0, resRange.ToArray(), oDataChannel.AcquiredAt , GraphProjection.OnTop);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-               
+                if (!_computeErrorShown)
+                {
+                    _computeErrorShown = true;
+                    MessageBox.Show(string.Format("数据计算失败，该时刻不显示\n{0}\n{1}", rawData.AcquiredAt, ex.Message));
+                }
             }
         }
         #endregion

@@ -366,8 +366,8 @@ namespace VELNONIA.OzVisual
                 // value already inside the bounds.
                 if (SelectedDateTime <= dtMin) SelectedDateTime = dtMin;
                 if (SelectedDateTime >= dtMax) SelectedDateTime = dtMax;
-                // Both lookups use dt, which was read before clamping, so a time outside the data
-                // range still selects the last record at or before it, or null.
+                // Both lookups use the clamped time, so they select what the nested call selected.
+                dt = SelectedDateTime.ToDateTime();
                 SelectedData = RawDatas.Collection.ToList().LastOrDefault(s => s.AcquiredAt <= dt);
             }
             if (StateDatas != null && StateDatas.Collection.Count > 0)

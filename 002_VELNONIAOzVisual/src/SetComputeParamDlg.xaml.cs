@@ -105,10 +105,9 @@ namespace VELNONIA.OzVisual
         private void ChangeUseDefaultParamExcuted(object sender, ExecutedRoutedEventArgs e)
         {
             //实现改变是否可用
-            RadioButton enableDefaultParams = this.Template.FindName("enableDefaultParams", this) as RadioButton;
-            RadioButton disableDefaultParams = this.Template.FindName("disableDefaultParams", this) as RadioButton;
-            // Template.FindName returns null when the buttons are not template parts, in which
-            // case the command leaves UseDefaultParam unchanged.
+            // The buttons are named in the window's content, not in its template.
+            RadioButton enableDefaultParams = this.FindName("enableDefaultParams") as RadioButton;
+            RadioButton disableDefaultParams = this.FindName("disableDefaultParams") as RadioButton;
             if (enableDefaultParams != null && disableDefaultParams != null)
             {                
                 UseDefaultParam = enableDefaultParams.IsChecked.Value;
