@@ -1075,7 +1075,16 @@ namespace VELNONIA.OzVisual
             if (param == null)
             {
                 param = new OzRangeAvgParam();
-                Serializer.ToXMLFile<OzRangeAvgParam>(param, fileName);
+                // A write error, such as a folder that is not writable, is shown and the defaults
+                // are used all the same.
+                try
+                {
+                    Serializer.ToXMLFile<OzRangeAvgParam>(param, fileName);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(string.Format("保存文件失败\n{0}\n{1}", fileName, ex.Message));
+                }
             }
             return param;
         }
