@@ -34,8 +34,7 @@ namespace VELNONIA.OzAlgrithm
             {
                 // Each level keeps floor((n + 11) / 2) samples, so a 4200-sample profile gives
                 // 2105 at level 1 and 1058 at level 2.
-                int len1 = (rawlen + filterLen - 1) / 2;
-                rawlen = len1;
+                rawlen = (rawlen + filterLen - 1) / 2;
                 msgLen[i] = rawlen;
             }
             // The final approximation has the same length as the coarsest detail, so that level is
@@ -252,10 +251,9 @@ namespace VELNONIA.OzAlgrithm
 
         public static void IDWT(double[] pTmpSrcCoef, int curDstLEN, ref double[] pDstData, int filterLen, int srcLen0, double[] Lo_R, double[] Hi_R)
         {
-            int temp = curDstLEN;
             int len = (curDstLEN + filterLen - 1) / 2;
             int pos = 0;
-            for (int i = 0; i < temp; i++)
+            for (int i = 0; i < curDstLEN; i++)
             {
                 pDstData[i] = 0;
                 for (int j = 0; j < len; j++)
@@ -360,15 +358,15 @@ namespace VELNONIA.OzAlgrithm
         public static void Eemd(float[] raw_e, float Nstd, float NE, ref float[] eemd_aft)
         {
             int num = raw_e.Length;
-            float rawe_max = 0;
-            Std(raw_e, out rawe_max);
+            float rawe_std = 0;
+            Std(raw_e, out rawe_std);
 
             float[] raw_e1 = new float[num];
             for (int i = 0; i < num; i++)
             {
                 // The signal is normalised by its spread and scaled back at the end. An
                 // all-constant segment gives 0 here and NaN values.
-                raw_e1[i] = raw_e[i] / rawe_max;
+                raw_e1[i] = raw_e[i] / rawe_std;
             }
             // The number of IMFs is floor(log2 num) - 5. For num = 2000 that is 10 - 5 = 5 IMFs
             // plus a residue. Below 64 samples no IMF is extracted at all.
@@ -405,7 +403,7 @@ namespace VELNONIA.OzAlgrithm
                     for (int i = 0; i < num; i++)
                     {
                         Y1[i] = Xr[i];
-                        Y3[i] = Convert.ToDouble(Y1[i]);
+                        Y3[i] = Y1[i];
                     }
                     // Each IMF is sifted a fixed 10 times, with no stopping test.
                     for (float l = 1; l <= 10; l++)
@@ -438,7 +436,7 @@ namespace VELNONIA.OzAlgrithm
                         }
                         double[] spmaxenvelope = new double[num];
                         double[] spminenvelope = new double[num];
-                        double[] ss_max = new double[num];
+                        double[] ss_mean = new double[num];
                         double[] num_double = new double[num];
                         for (int i = 0; i < num; i++)
                         {
@@ -452,8 +450,8 @@ namespace VELNONIA.OzAlgrithm
                         {
                             spmaxenvelope[i] = y1.Interpolate(num_double[i]);
                             spminenvelope[i] = y2.Interpolate(num_double[i]);
-                            ss_max[i] = (spmaxenvelope[i] + spminenvelope[i]) / 2;
-                            Y3[i] = Y3[i] - ss_max[i];
+                            ss_mean[i] = (spmaxenvelope[i] + spminenvelope[i]) / 2;
+                            Y3[i] = Y3[i] - ss_mean[i];
                         }
                     }
                     for (int i = 0; i < num; i++)
@@ -488,7 +486,7 @@ namespace VELNONIA.OzAlgrithm
                 for (int ss = 0; ss < Nlayer + 1; ss++)
                 {
                     eemd_cell[eex, ss] = eemd_cell[eex, ss] / NE;
-                    eemd_cell[eex, ss] = eemd_cell[eex, ss] * rawe_max;
+                    eemd_cell[eex, ss] = eemd_cell[eex, ss] * rawe_std;
                 }
             }
             for (int i = 0; i < num; i++)
@@ -507,10 +505,8 @@ namespace VELNONIA.OzAlgrithm
             double SS = 0;
             // Each draw uses a fresh GUID-seeded Random. This avoids the repeated values that come
             // from time-based seeds created in quick succession.
-            int rrr1 = System.Guid.NewGuid().GetHashCode();
-            U1 = new Random(rrr1).NextDouble();
-            int rrr2 = System.Guid.NewGuid().GetHashCode();
-            U2 = new Random(rrr2).NextDouble();
+            U1 = new Random(System.Guid.NewGuid().GetHashCode()).NextDouble();
+            U2 = new Random(System.Guid.NewGuid().GetHashCode()).NextDouble();
             // This is the Box-Muller transform. U1 = 0 would make the log infinite.
             Z = System.Math.Sqrt(-2 * System.Math.Log(U1)) * System.Math.Sin(2 * Math.PI * U2);
             x = u + d * Z;//期望为u，方差为d平方的高斯白噪声

@@ -186,11 +186,11 @@ namespace VELNONIA.OzAlgrithm
                 // avgResolutions_filter is replaced on every GetData call. The grid from the 316
                 // call is the one used for all three channels, so the three calls are expected to
                 // give the same grid.
-                float[] ch266Range_avg = RangeAvgHelper.GetData(ch266RawNoNoise_filter, resolution, param.RMin, param.RMax, (float)rangeAvgInterval, ref avgResolutions_filter);
+                float[] ch266Range_avg = RangeAvgHelper.GetData(ch266RawNoNoise_filter, resolution, param.RMin, param.RMax, rangeAvgInterval, ref avgResolutions_filter);
                 OzDSP_Filter_Wavelet.C2_wavelet(ch289ExtTotal, ref ch289RawNoNoise_filter, n, threshold);
-                float[] ch289Range_avg = RangeAvgHelper.GetData(ch289RawNoNoise_filter, resolution, param.RMin, param.RMax, (float)rangeAvgInterval, ref avgResolutions_filter);
+                float[] ch289Range_avg = RangeAvgHelper.GetData(ch289RawNoNoise_filter, resolution, param.RMin, param.RMax, rangeAvgInterval, ref avgResolutions_filter);
                 OzDSP_Filter_Wavelet.C2_wavelet(ch316ExtTotal,ref ch316RawNoNoise_filter, n, threshold);
-                float[] ch316Range_avg = RangeAvgHelper.GetData(ch316RawNoNoise_filter, resolution, param.RMin, param.RMax, (float)rangeAvgInterval, ref avgResolutions_filter);
+                float[] ch316Range_avg = RangeAvgHelper.GetData(ch316RawNoNoise_filter, resolution, param.RMin, param.RMax, rangeAvgInterval, ref avgResolutions_filter);
 
                 // The averaged length is taken from the 266 channel, and the other two channels
                 // are assumed to have the same length.
@@ -273,7 +273,7 @@ namespace VELNONIA.OzAlgrithm
             // negative.
             meanValue = sum / (noRoMax - noRoMin + 1);
             for (int i = 0; i < noRaw; i++)
-                rawNoNoise[i] = (float)(raw[i] -meanValue);
+                rawNoNoise[i] = raw[i] -meanValue;
         }
         /// <summary>
         ///    compute SNR of raw
@@ -285,7 +285,7 @@ namespace VELNONIA.OzAlgrithm
         /// <param name="r"></param>
         public static void C2SNR(float[] raw, float[] snr, float rMin, float rMax, float r)
         {
-            float snrEverage = 0;
+            float deviation = 0;
             float average = 0;
             float s = 0;
             // The mean and spread are summed over bins noRoMin to noRoMax inclusive, as in C1.
@@ -299,9 +299,9 @@ namespace VELNONIA.OzAlgrithm
                 s += (raw[i] - average) * (raw[i] - average);
             // SNR is each bin's deviation from the window mean divided by this spread. If the
             // window is flat, the spread is zero and the SNR becomes infinite or NaN.
-            snrEverage = (float)Math.Sqrt(s / (no + 1));
+            deviation = (float)Math.Sqrt(s / (no + 1));
             for (int i = 0; i < raw.Length; i++) // compute SNR
-                snr[i] = (float)(raw[i] - average) / snrEverage;
+                snr[i] = (raw[i] - average) / deviation;
         }
         /// <summary>
         ///  compute SNR of rawNoNoise and return as rMax the first range above 100 where SNR is not above SNRhd
@@ -510,7 +510,6 @@ namespace VELNONIA.OzAlgrithm
             for (int i = noA; i > 0; i--)
             {
                 F = (Sa - C62_Const1) * (bsM[i - 1] + bsM[i]) * resolutions[i].Res;
-                r = resolutions[i].Height;
                 extAerosol[i - 1] = pr[i - 1] * (float)Math.Exp(F) / (pr[i] / (extAerosol[i] + extM[i] * Sa * C61_Const) + (pr[i] + pr[i - 1] * (float)Math.Exp(F)) * resolutions[i].Res) - Sa * C61_Const * extM[i - 1];
                 // The result is forced non-negative.
                 extAerosol[i - 1] = Math.Abs(extAerosol[i - 1]);
@@ -519,16 +518,11 @@ namespace VELNONIA.OzAlgrithm
             for (int i = noA; i < rEndIdx; i++)
             {
                 F = (Sa - C62_Const1) * (bsM[i + 1] + bsM[i]) * resolutions[i].Res;
-                r = resolutions[i].Height;
                 extAerosol[i + 1] = pr[i + 1] * (float)Math.Exp(-1.0 * F) / (pr[i] / (extAerosol[i] + extM[i] * Sa * C61_Const) - (pr[i] + pr[i + 1] * (float)Math.Exp(-1.0 * F)) * resolutions[i + 1].Res) - Sa * C61_Const * extM[i + 1];
                 extAerosol[i + 1] = Math.Abs(extAerosol[i + 1]);
             }
             for (int i = 0; i < extAerosol.Length; i++)
             {
-                // Division by 1.0f leaves the values unchanged. Only the extTotal sum has an
-                // effect.
-                extAerosol[i] = extAerosol[i] / 1.0f;
-                extM[i] = extM[i] / 1.0f;
                 extTotal[i] = extAerosol[i] + extM[i];
             }
         }
@@ -711,7 +705,7 @@ namespace VELNONIA.OzAlgrithm
                 }
                 else
                 {
-                    float lastRangeKey = (float)(att - att % 15);
+                    float lastRangeKey = att - att % 15;
                     // Between grid points, the interpolation runs from index att / 15 - 1 to the
                     // next one, with the fraction measured from the lower 15 m multiple.
                     int idx = (int)(lastRangeKey / 15) - 1;
