@@ -49,7 +49,7 @@ namespace VELNONIA.OzVisual.Tests
             return new OzComputer() { ComputeParam = new OzComputeParam() }.ComputePR2(raw, OzChannelType.CH289, false, null, 0, ref res);
         }
 
-        // J7: one event per record, with its heights and values.
+        // One event per record, with its heights and values.
         [Fact]
         public void LoadRaisesOneEventPerRecord()
         {
@@ -69,7 +69,7 @@ namespace VELNONIA.OzVisual.Tests
             }
         }
 
-        // J7: with a 20 s average, one event per bin that holds records, stamped with the bin end,
+        // With a 20 s average, one event per bin that holds records, stamped with the bin end,
         // carrying the product of the bin's averaged records; the last bin holds the last record.
         [Fact]
         public void TimeAverageRaisesOneEventPerBin()
@@ -95,7 +95,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal(new object[] { "begin", "end" }, Load(Loader(), OzDataType.None));
         }
 
-        // J7: a record without location loads at 0, 0, 0; a failing record (longer than the
+        // A record without location loads at 0, 0, 0; a failing record (longer than the
         // calibration curves) still ends the load, whose end carries the error, and the next load runs.
         [Fact]
         public void LoadsAfterAMissingLocationOrAFailure()
@@ -114,7 +114,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Null(error);
         }
 
-        // J8: one CSV per record, named by time, channel and type, laid out as header, metadata,
+        // One CSV per record, named by time, channel and type, laid out as header, metadata,
         // column names, then height and value per bin.
         [Fact]
         public void ExportWritesOneCsvPerRecord()
@@ -133,7 +133,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal(string.Format("{0:F0},{1:F2}", 150f, Pr2(raw)[19]), lines[3 + 19]);
         }
 
-        // J8: the OzAlgrithms form writes one set of files per selected bit.
+        // The OzAlgrithms form writes one set of files per selected bit.
         [Fact]
         public void ExportOfAnAlgrithmSetWritesOneSetPerBit()
         {
@@ -146,7 +146,7 @@ namespace VELNONIA.OzVisual.Tests
                 Assert.Equal(3, names.Count(n => n.EndsWith(set + ".csv")));
         }
 
-        // J9: the raw export writes the device row and the records inside the sailing's window,
+        // The raw export writes the device row and the records inside the sailing's window,
         // which wins over the range and takes both its ends.
         [Fact]
         public void ExportDataWritesTheSailingWindowToAnOzrFile()

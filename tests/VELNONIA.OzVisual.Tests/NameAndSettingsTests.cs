@@ -9,7 +9,7 @@ namespace VELNONIA.OzVisual.Tests
 {
     public class NameAndSettingsTests
     {
-        // J11: the algorithm names, by value through the builder's interface.
+        // The algorithm names, by value through the builder's interface.
         [Theory]
         [InlineData(OzAlgrithms.CO3, "臭氧")]
         [InlineData(OzAlgrithms.Square289, "289通道距离平方")]
@@ -20,7 +20,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal(name, new OzAlgrithmNameConverter().GetNameFromDataType((int)alg));
         }
 
-        // J11: the data-type names take the channel except for ozone; aliases name the same product.
+        // The data-type names take the channel except for ozone; aliases name the same product.
         [Theory]
         [InlineData(OzChannelType.IR, OzDataType.Pr2, "266通道距离平方信号")]
         [InlineData(OzChannelType.UV, OzDataType.O3Dial, "316通道大气分子后向散射系数")]
@@ -31,7 +31,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal(name, OzDataTypeNameConverter.GetNameByDataAndChannelType(channel, type));
         }
 
-        // J11: only ozone's unit follows the chosen unit.
+        // Only ozone's unit follows the chosen unit.
         [Theory]
         [InlineData(OzDataUnit.ozuMixRatio, "ppb", "ppb")]
         [InlineData(OzDataUnit.ug_m3, "µg/m³", "µg/m³")]
@@ -44,7 +44,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal("P.R2", OzAlgrithmNameConverter.GetUnitByDataType(OzAlgrithms.Square266, unit));
         }
 
-        // J12: a compute-parameter file (.ozcpf) is written and read back whole.
+        // A compute-parameter file (.ozcpf) is written and read back whole.
         [Fact]
         public void ComputeParamFileRoundTrips()
         {
@@ -62,7 +62,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal(p.Channel289.Afterpulse, back.Channel289.Afterpulse);
         }
 
-        // J12: the default graph settings (GraphSettings.Setting) are written and read back whole.
+        // The default graph settings (GraphSettings.Setting) are written and read back whole.
         [Fact]
         public void GraphSettingsFileRoundTrips()
         {

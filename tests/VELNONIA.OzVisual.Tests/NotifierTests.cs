@@ -9,7 +9,7 @@ namespace VELNONIA.OzVisual.Tests
 {
     public class NotifierTests
     {
-        // J10: each call reaches its event once, with the record handed in.
+        // Each call reaches its event once, with the record handed in.
         [Fact]
         public void DataLoadingNotifierRelays()
         {
@@ -41,7 +41,7 @@ namespace VELNONIA.OzVisual.Tests
             Assert.Equal(new object[] { "begin", raw, state, "end", "clear", "param", "avg", "unit", "correct" }, seen);
         }
 
-        // J10: the notifier raises the interval change only while range averaging is on, the
+        // The notifier raises the interval change only while range averaging is on, the
         // loader always.
         [Fact]
         public void IntervalChangeIsRaisedOnlyWhileRangeAveraging()

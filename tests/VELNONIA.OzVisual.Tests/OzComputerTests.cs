@@ -10,7 +10,7 @@ namespace VELNONIA.OzVisual.Tests
     {
         const float Interval = 150f;
 
-        // J6: the 316 channel's products against the atmosphere that built the record: the
+        // The 316 channel's products against the atmosphere that built the record: the
         // aerosol layer, C61's molecular values, and PR2 as signal times r² over 25 and 100 shots.
         [Theory]
         [InlineData(false)]
@@ -49,7 +49,7 @@ namespace VELNONIA.OzVisual.Tests
             return e;
         }
 
-        // J6: ozone comes on the bins handed back, and in ppb as 22.4/48 of µg/m³.
+        // Ozone comes on the bins handed back, and in ppb as 22.4/48 of µg/m³.
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
