@@ -141,7 +141,7 @@ namespace VELNONIA.OzVisual
         /// DecScale is the only field that starts non-zero; it defaults to 5 until a model is
         /// copied in.
         /// </summary>
-        public static readonly DependencyProperty DecScaleProperty = DependencyProperty.Register("DecScale", typeof(int), typeof(CreateOzCPFDialog), new PropertyMetadata((int)5));
+        public static readonly DependencyProperty DecScaleProperty = DependencyProperty.Register("DecScale", typeof(int), typeof(CreateOzCPFDialog), new PropertyMetadata(5));
         public int DecScale
         {
             get { return (int)GetValue(DecScaleProperty); }

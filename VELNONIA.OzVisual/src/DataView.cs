@@ -556,9 +556,9 @@ namespace VELNONIA.OzVisual
                         DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref resolutions);
                     break;
                 case OzDataType.Ext:                      // 0x04 消光系数
-                    float intergator;
-                    float backscater = 0;  
-                    heightData = _computer.ComputeExt(rawData, channel, out intergator, backscater,
+                    float aod;
+                    float rMax = 0;  
+                    heightData = _computer.ComputeExt(rawData, channel, out aod, rMax,
                         DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref resolutions);
                     break;
                 case OzDataType.OzConcentration:        //0x40 臭氧浓度
@@ -567,8 +567,8 @@ namespace VELNONIA.OzVisual
                     float Nbottom = 0, ROverlap = 0, SNRhd = 0;
                     float[] Overlap = null;
                     float[] Afterpulse = null;
-                    float Density = 0;
-                    float T = 0;
+                    float LidarRatio = 0;
+                    float Wavelength = 0;
                     switch (channel)
                     {
                         case OzChannelType.Ch266:      //266通道                                             
@@ -579,8 +579,8 @@ namespace VELNONIA.OzVisual
                             Afterpulse = _computer.ComputeParam.Channel266.Afterpulse;
                             S = 1;
                             data = rawData.CH266;
-                            T = 266;
-                            Density = _computer.ComputeParam.Channel266.Sa;
+                            Wavelength = 266;
+                            LidarRatio = _computer.ComputeParam.Channel266.Sa;
                             break;
                         case OzChannelType.Ch289:      //289
                             Nbottom = _computer.ComputeParam.Channel289.RoNMin;
@@ -590,8 +590,8 @@ namespace VELNONIA.OzVisual
                             Afterpulse = _computer.ComputeParam.Channel289.Afterpulse;
                             S = 1;
                             data = rawData.CH289;
-                            T = 289;
-                            Density = _computer.ComputeParam.Channel289.Sa;
+                            Wavelength = 289;
+                            LidarRatio = _computer.ComputeParam.Channel289.Sa;
                             break;
                         case OzChannelType.Ch316:    //316
                             Nbottom = _computer.ComputeParam.Channel316.RoNMin;
@@ -601,8 +601,8 @@ namespace VELNONIA.OzVisual
                             Afterpulse = _computer.ComputeParam.Channel316.Afterpulse;
                             S = 1;
                             data = rawData.CH316;
-                            T = 316;
-                            Density = _computer.ComputeParam.Channel316.Sa;
+                            Wavelength = 316;
+                            LidarRatio = _computer.ComputeParam.Channel316.Sa;
                             break;
                     }
                     // A channel outside the three known ones leaves data null; then nothing is

@@ -696,29 +696,29 @@ namespace VELNONIA.OzVisual
         /// </summary>
         private void UpdateDataType()
         {
-            Border pDataSelector = Template.FindName("OzConfigPanel", this) as Border;
+            Border ozConfigPanel = Template.FindName("OzConfigPanel", this) as Border;
             
             switch (_tabControl.SelectedIndex)
             {
                 case 0:
                     _dtSelector.Visibility = Visibility.Hidden;
                     _dataType = OzDataType.O3;
-                    pDataSelector.Visibility = Visibility.Visible;
+                    ozConfigPanel.Visibility = Visibility.Visible;
                     break;
                 case 1:
-                    pDataSelector.Visibility = Visibility.Hidden;
+                    ozConfigPanel.Visibility = Visibility.Hidden;
                     _dtSelector.Visibility = Visibility.Visible;
                     _channelType = OzChannelType.Ch266;
                     _dataType = (OzDataType)_dtSelector.SelectedDataType;
                     break;
                 case 2:
-                    pDataSelector.Visibility = Visibility.Hidden;
+                    ozConfigPanel.Visibility = Visibility.Hidden;
                     _dtSelector.Visibility = Visibility.Visible;
                     _channelType = OzChannelType.Ch289;
                     _dataType = (OzDataType)_dtSelector.SelectedDataType;
                     break;
                 case 3:
-                    pDataSelector.Visibility = Visibility.Hidden;
+                    ozConfigPanel.Visibility = Visibility.Hidden;
                     _dtSelector.Visibility = Visibility.Visible;
                     _channelType = OzChannelType.Ch316;
                     _dataType = (OzDataType)_dtSelector.SelectedDataType;
@@ -951,9 +951,9 @@ namespace VELNONIA.OzVisual
                         res = _computer.ComputeRawByEaseNoise(oDataChannel, channel, DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref ranges);
                         break;
                     case OzDataType.Eu:
-                        float coloumDu;
+                        float aod;
                         float heightHigh = 0;
-                        res = _computer.ComputeExt(oDataChannel, channel, out coloumDu, heightHigh,
+                        res = _computer.ComputeExt(oDataChannel, channel, out aod, heightHigh,
                             DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref ranges);
                         break;
                     case OzDataType.O3ExtM:
@@ -1009,16 +1009,16 @@ namespace VELNONIA.OzVisual
                             float[] SNRSM = new float[channelData.Length];
 
                             #endregion 初始化信噪率
-                            float coloumDuM;
+                            float aodM;
                             float heightHighM = 0f;
-                            res = _computer.ComputeOzextM(oDataChannel, channel, out coloumDuM, heightHighM,
+                            res = _computer.ComputeOzextM(oDataChannel, channel, out aodM, heightHighM,
                             DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref ranges);
                         }
                         break;
                     case OzDataType.O3Dial:
-                        float cf;
+                        float aod3;
                         float heightHigh3 = 0;
-                        res = _computer.ComputeOzBsM(oDataChannel, channel, out cf, heightHigh3, DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref ranges);
+                        res = _computer.ComputeOzBsM(oDataChannel, channel, out aod3, heightHigh3, DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref ranges);
                         break;
                     case OzDataType.Pr2:
                         res = _computer.ComputePR2(oDataChannel, channel, DataLoader.UseRangeAverage, DataLoader.Ranges, DataLoader.RangeAverageInterval, ref ranges);

@@ -172,16 +172,16 @@ namespace VELNONIA.OzVisual
                         // algorithm uses a single resolution value; the pitch and heading
                         // arguments are ignored and fixed at 90 and 0.
                         if (algrithm == OzAlgrithms.A1)
-                            _dvb1.AddData(_dtSelector1.SelectedDataType, data, 90.0, 0.0, resolutions, dt, 0);
+                            _dvb1.AddData(_dtSelector1.SelectedDataType, data, 90.0, 0.0, resolutions, dt, GraphProjection.Horizontal);
                         else
-                            _dvb1.AddData(_dtSelector1.SelectedDataType, data, 90.0, 0.0, resolution, dt, 0);
+                            _dvb1.AddData(_dtSelector1.SelectedDataType, data, 90.0, 0.0, resolution, dt, GraphProjection.Horizontal);
                     }
                     if (_dvb2 != null && (_dtSelector2.SelectedDataType & (int)algrithm) != 0)
                     {
                         if (algrithm == OzAlgrithms.A1)
-                            _dvb2.AddData(_dtSelector2.SelectedDataType, data, 90.0, 0.0, resolutions, dt, 0);
+                            _dvb2.AddData(_dtSelector2.SelectedDataType, data, 90.0, 0.0, resolutions, dt, GraphProjection.Horizontal);
                         else
-                            _dvb2.AddData(_dtSelector2.SelectedDataType, data, 90.0, 0.0, resolution, dt, 0);
+                            _dvb2.AddData(_dtSelector2.SelectedDataType, data, 90.0, 0.0, resolution, dt, GraphProjection.Horizontal);
                     }
                 }));
         }
@@ -369,11 +369,9 @@ namespace VELNONIA.OzVisual
 
         DataVisualBuilder.DataVisualBuilder BuildeDataVisual(Plotter2DEx plot, PalettePanel palette, HeatmapDataVisual.OnCursorChangedDelegate onVerticalCursorChanged, HeatmapDataVisual.OnCursorChangedDelegate onHorizonCursorChanged, HeatmapDataVisual.OnHeatmapDataInitializedDelegate onHeatmapDataInitialized, HeatmapDataVisual.OnHeatmapDataRemovingDelegate onHeatmapDataRemoving)
         {
-            DataVisualBuilder.DataVisualBuilder dvb = null;
-
             // Every heatmap visual shares the same palette and cursor callbacks; the format string
             // sets the decimals shown for each algorithm's values.
-            dvb = new DataVisualBuilder.DataVisualBuilder(plot
+            return new DataVisualBuilder.DataVisualBuilder(plot
                   , new DataVisualBuilder.DataVisual[]{
                     new HeatmapDataVisual((int)OzAlgrithms.A1, "{0:F1}", palette.Palette,onVerticalCursorChanged,onHorizonCursorChanged,onHeatmapDataInitialized,onHeatmapDataRemoving),
                     new HeatmapDataVisual((int)OzAlgrithms.A2, "{0:F0}", palette.Palette,onVerticalCursorChanged,onHorizonCursorChanged,onHeatmapDataInitialized,onHeatmapDataRemoving),
@@ -398,7 +396,6 @@ namespace VELNONIA.OzVisual
                     new HeatmapDataVisual((int)OzAlgrithms.A21, "{0:F0}", palette.Palette,onVerticalCursorChanged,onHorizonCursorChanged,onHeatmapDataInitialized,onHeatmapDataRemoving),
                     new HeatmapDataVisual((int)OzAlgrithms.A22, "{0:F0}", palette.Palette,onVerticalCursorChanged,onHorizonCursorChanged,onHeatmapDataInitialized,onHeatmapDataRemoving),
                 });
-            return dvb;
         }
         #endregion
     }

@@ -12,15 +12,15 @@ namespace VELNONIA.OzVisual
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return convertDux(value, targetType);
+            return ConvertDoubleOrDateTime(value, targetType);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return convertDux(value, targetType);
+            return ConvertDoubleOrDateTime(value, targetType);
         }
 
-        private object convertDux(object value, Type targetType)
+        private object ConvertDoubleOrDateTime(object value, Type targetType)
         {
             // A null value throws here; types other than double or DateTime give null.
             if (value.GetType() == typeof(double))
@@ -29,18 +29,16 @@ namespace VELNONIA.OzVisual
                 // One plot unit is 1e10 ticks, i.e. 1000 seconds: 0.0036 gives 36,000,000 ticks,
                 // which is 3.6 s.
                 long ticks = (long)(data * 10000000000);
-                var oriTicks = ticks;
                 // Clamped so the DateTime constructor does not throw on out-of-range ticks.
-                if (oriTicks > DateTime.MaxValue.Ticks)
+                if (ticks > DateTime.MaxValue.Ticks)
                 {
                     ticks = DateTime.MaxValue.Ticks;
                 }
-                else if (oriTicks < DateTime.MinValue.Ticks)
+                else if (ticks < DateTime.MinValue.Ticks)
                 {
                     ticks = DateTime.MinValue.Ticks;
                 }
-                var dt = new DateTime(ticks);
-                return dt;
+                return new DateTime(ticks);
             }
             else if (value.GetType() == typeof(DateTime))
             {

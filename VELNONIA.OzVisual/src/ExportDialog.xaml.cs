@@ -49,23 +49,23 @@ namespace VELNONIA.OzVisual
         {
             this.txtInfomation.Text = String.Format("从 {0} 到 {1} ， 共 {2} 组",
                                                          Datas.First().AcquiredAt.ToString() , Datas.Last().AcquiredAt.ToString() , Datas.Count());
-            OzAlgrithms[] a = null;
+            OzAlgrithms[] algorithms = null;
             if (DataLoader.Dignostic)
-                a = TotalAlgorithms;
+                algorithms = TotalAlgorithms;
             else
-                a = NoneDignostic;
+                algorithms = NoneDignostic;
 
             // One check box per offered algorithm, with the enum value kept in Tag so the export
             // click can rebuild the flag set.
-            foreach (var af in a)
+            foreach (var algorithm in algorithms)
             {
                 CheckBox cb = new CheckBox();
-                cb.Content = OzAlgrithmNameConverter.GetNameByDataType(af);
+                cb.Content = OzAlgrithmNameConverter.GetNameByDataType(algorithm);
                 cb.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
-                cb.Tag = af;
+                cb.Tag = algorithm;
                 // SelectedAlgorithms is treated as a flag set; a box starts checked when its bit
                 // is present.
-                cb.IsChecked = (af & SelectedAlgorithms) != 0;
+                cb.IsChecked = (algorithm & SelectedAlgorithms) != 0;
                 this.ltvAlgorithems.Items.Add(cb);
             }
 

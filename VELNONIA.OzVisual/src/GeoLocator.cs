@@ -41,7 +41,7 @@ namespace VELNONIA.OzVisual
                 // coordinate system.
                 var mars = GPSToMars.ToMars(Location);
                 // Longitude comes first because MapPoint takes x, y.
-                Geometry g = prj.FromGeographic(new MapPoint((double)mars.Longitude, (double)mars.Latitude));
+                Geometry g = prj.FromGeographic(new MapPoint(mars.Longitude, mars.Latitude));
                 // A point's extent has no size, so the marker is pinned at a single map position.
                 ElementLayer.SetEnvelope(this, g.Extent);
             }

@@ -462,9 +462,7 @@ namespace VELNONIA.OzVisual
             {
                 Serializer.ToXMLFile<DefaultGraphSettings>(DefaultGraphSettings.Default, SpecFile);
             }
-            DefaultGraphSettings settings = Serializer.FromXMLFile<DefaultGraphSettings>(SpecFile);
-
-            return settings;
+            return Serializer.FromXMLFile<DefaultGraphSettings>(SpecFile);
         }
 
         protected abstract void OnSelectedDateTimeChanged();

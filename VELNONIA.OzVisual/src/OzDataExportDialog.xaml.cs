@@ -39,11 +39,11 @@ namespace VELNONIA.OzVisual
 		{			
 			InitializeComponent();
 
-			this.Loaded += new RoutedEventHandler(OzDataExportDialog_Initialized);
+			this.Loaded += new RoutedEventHandler(OzDataExportDialog_Loaded);
 			this.Closing += OzDataExportDialog_Closing;
 		}
 
-        private void OzDataExportDialog_Initialized(object sender, EventArgs e)
+        private void OzDataExportDialog_Loaded(object sender, EventArgs e)
         {
 			txtDataType.Text = OzDataTypeNameConverter.GetNameByDataType(this.DataType);
         }

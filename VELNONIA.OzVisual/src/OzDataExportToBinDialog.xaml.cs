@@ -31,7 +31,7 @@ namespace VELNONIA.OzVisual
 		{			
 			InitializeComponent();
 
-			this.Closing += OzDataExportDialog_Closing;
+			this.Closing += OzDataExportToBinDialog_Closing;
         }
 
 
@@ -39,7 +39,7 @@ namespace VELNONIA.OzVisual
 		/// Blocks the UI thread until the worker ends; the worker reads the stop flag before each
 		/// row, so closing waits for the current row only.
 		/// </summary>
-		void OzDataExportDialog_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		void OzDataExportToBinDialog_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			_bStop = true;
 			if(_thr!=null)

@@ -108,51 +108,51 @@ namespace VELNONIA.OzVisual
             if (StateDatas != null && StateDatas.Collection.Count != 0)
             {
                 _lineTemperature.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.Temperature);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.Temperature);
                 });
 
                 _lineDevTemperature.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineDevTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineDevTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.DeviceTemperature);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.DeviceTemperature);
                 });
 
                 _lineCoolerTemperature.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineCoolerTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineCoolerTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.CoolerTemperature);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.CoolerTemperature);
                 });
 
                 _lineCrystalTemperature.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineCrystalTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineCrystalTemperature.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.CrystalTemperature);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.CrystalTemperature);
                 });
 
                 _lineHumidity.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineHumidity.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineHumidity.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.Humidity);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.Humidity);
                 });
 
                 _lineDevHumidity.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineDevHumidity.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineDevHumidity.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.DeviceHumidity);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.DeviceHumidity);
                 });
 
                 _lineEnergy.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineEnergy.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineEnergy.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.LaserEnergy);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.LaserEnergy);
                 });
 
                 _lineGasPressure.DataSource = new ObservableDataSource<LidarStateData>(StateDatas.Collection);
-                (_lineGasPressure.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((dt) =>
+                (_lineGasPressure.DataSource as ObservableDataSource<LidarStateData>).SetXYMapping((s) =>
                 {
-                    return new Point(dt.AcquiredAt.ToPlotValue(), dt.Baro);
+                    return new Point(s.AcquiredAt.ToPlotValue(), s.Baro);
                 });
             }
         }

@@ -169,7 +169,7 @@ namespace VELNONIA.OzVisual
                 // path is kept.
                 try
                 {
-                    OzComputeParam c = Serializer.FromXMLFile<OzComputeParam>(fileDlg.FileName);
+                    Serializer.FromXMLFile<OzComputeParam>(fileDlg.FileName);
                 }
                 catch
                 {
