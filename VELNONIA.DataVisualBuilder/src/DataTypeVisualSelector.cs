@@ -55,7 +55,7 @@ namespace VELNONIA.DataVisualBuilder
         /// When the list is replaced, the items are rebuilt, names are refreshed, and the current
         /// selection is reapplied; an empty selection selects the first item.
         /// </summary>
-        public static readonly DependencyProperty DataTypesProperty = DependencyProperty.Register("DataTypes", typeof(VisualDataType[]), typeof(DataTypeVisualSelector), new FrameworkPropertyMetadata(null, OnAvailableAlgrithmsPropertyChanged));
+        public static readonly DependencyProperty DataTypesProperty = DependencyProperty.Register("DataTypes", typeof(VisualDataType[]), typeof(DataTypeVisualSelector), new FrameworkPropertyMetadata(null, OnDataTypesPropertyChanged));
 
         public VisualDataType[] DataTypes
         {
@@ -70,7 +70,7 @@ namespace VELNONIA.DataVisualBuilder
             }
         }
 
-        private static void OnAvailableAlgrithmsPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
+        private static void OnDataTypesPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             DataTypeVisualSelector g = (DataTypeVisualSelector)sender;
             g.OnDataTypesChanged();

@@ -106,9 +106,9 @@ namespace VELNONIA.DataVisualBuilder
                 {
                     // At the first point no neighbour comparison is made. Otherwise a tie
                     // goes to the earlier point. A NaN value clears the legend text.
-                    double tempvalue = (i == 0) ? collection[i].Y :
+                    double nearestValue = (i == 0) ? collection[i].Y :
                                         (collection[i].X - e.Value) < (e.Value - collection[i-1].X) ? collection[i].Y : collection[i - 1].Y; 
-                    ((ShowValueLengendItem)(Microsoft.Research.DynamicDataDisplay.Charts.NewLegend.GetDescription(_graph))).Value = Double.IsNaN(tempvalue) ? "" : string.Format(_valueStringFormat, tempvalue);
+                    ((ShowValueLengendItem)(Microsoft.Research.DynamicDataDisplay.Charts.NewLegend.GetDescription(_graph))).Value = Double.IsNaN(nearestValue) ? "" : string.Format(_valueStringFormat, nearestValue);
                     break;
                 }
             }

@@ -77,9 +77,9 @@ namespace VELNONIA.DataVisualBuilder
                     if (collection[i].X >= e.Value)
                     {
                         // A tie goes to the earlier point. NaN shows as empty text.
-                        double tempvalue = (i == 0) ? collection[i].Y :
+                        double nearestValue = (i == 0) ? collection[i].Y :
                                             (collection[i].X - e.Value) < (e.Value - collection[i - 1].X) ? collection[i].Y : collection[i - 1].Y;
-                        ((ShowValueLengendItem)(Microsoft.Research.DynamicDataDisplay.Charts.NewLegend.GetDescription(_graphs[j]))).Value = Double.IsNaN(tempvalue) ? "" : string.Format(_valueStringFormat, tempvalue);
+                        ((ShowValueLengendItem)(Microsoft.Research.DynamicDataDisplay.Charts.NewLegend.GetDescription(_graphs[j]))).Value = Double.IsNaN(nearestValue) ? "" : string.Format(_valueStringFormat, nearestValue);
                         break;
                     }
                 }

@@ -239,14 +239,14 @@ namespace VELNONIA.DataVisualBuilder {
                             _innerData[i].Elements[j].TranslateTransform.Y = screenPoint.Y - geSize.Height / 2d;
                             var rect = new Rect(_innerData[i].Elements[j].TranslateTransform.X, _innerData[i].Elements[j].TranslateTransform.Y,
                                 geSize.Width, geSize.Height);
-                            bool flag = true;
+                            bool noOverlap = true;
                             for (int z = 0; z < rects.Count; z++) {
                                 if (rects[z].IntersectsWith(rect)) {
-                                    flag = false;
+                                    noOverlap = false;
                                     break;
                                 }
                             }
-                            if (flag) {
+                            if (noOverlap) {
                                 rects.Add(rect);
                                 // 进行矩阵变换,平移和旋转
                                 _innerData[i].Elements[j].RotateTransform.CenterX = screenPoint.X;
