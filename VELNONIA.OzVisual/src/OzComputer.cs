@@ -141,7 +141,7 @@ namespace VELNONIA.OzVisual
         /// </summary>
         public float[] ComputeSNR(OzRawData rawData, OzChannelType channel, bool useRangeAvg, RangeAvgItem[] ranges, ref ResolutionEx[] resolutions)
         {
-            float[] N1 = null; float[] Noise = null;
+            float[] N1 = null; float[] Snr = null;
             float RoNMin = float.NaN; float RoNMax = float.NaN; float SNRhd = float.NaN;
             var resolutionExAll = new ResolutionEx[rawData.CH266.Length];
             if (rawData != null && rawData.CH266 != null)
@@ -178,10 +178,10 @@ namespace VELNONIA.OzVisual
                     break;
             }
             float[] Noise1 = new float[N1.Length];
-            Noise = new float[N1.Length];
-            // Only the Noise array is returned, and RoNMin and RoNMax select the range C2SNR uses.
-            OzDSP.C2SNR(N1, Noise, RoNMin, RoNMax, rawData.Resolution);
-            return Noise;
+            Snr = new float[N1.Length];
+            // Only the Snr array is returned, and RoNMin and RoNMax select the range C2SNR uses.
+            OzDSP.C2SNR(N1, Snr, RoNMin, RoNMax, rawData.Resolution);
+            return Snr;
         }
 
         /// <summary>
